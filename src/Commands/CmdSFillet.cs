@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using Rhino;
+using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
+
+namespace RhinoTool.Commands
+{
+    /// <summary>SFillet — fillet tất cả corners polyline bằng R.</summary>
+    public class CmdSFillet : Command
+    {
+        public override string EnglishName => "SFillet";
+
+        /// <summary>
+        /// Replaces the picked polyline with fillet arcs at each corner; the source object is
+        /// deleted even when the join yields nothing.
+        /// </summary>
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+            var go = new GetObject();
+            go.SetCommandPrompt("Chọn polyline closed để fillet tất cả góc");
+            go.GeometryFilter = ObjectType.Curve;
+            go.Get();
+            if (go.CommandResult() != Result.Success) return go.CommandResult();
+
+            var crv = go.Object(0).Curve();
+            if ((crv.TryGetPolyline(out Polyline polyline) ? polyline : null) == null)
+            {
+                RhinoApp.WriteLine("SFillet: cần polyline.");
+                return Result.Failure;
+            }
+
+            var gn = new GetNumber();
+            gn.SetCommandPrompt("Bán kính fillet");
+            gn.SetDefaultNumber(5.0);
+            gn.Get();
+            if (gn.CommandResult() != Result.Success) return gn.CommandResult();
+            double r = gn.Number();
+
+            // Fillet all vertices: replace corner point with arc approx
+            var newCurves = new System.Collections.Generic.List<Curve>();
+            var pts = polyline.ToList();
+            if (pts.Count < 3) return Result.Failure;
+
+            // Both branches give the vertex count minus one, so for a closed polyline the repeated
+            // end point is skipped and indices wrap through modulo n.
+            int n = polyline.IsClosed ? pts.Count - 1 : pts.Count - 1;
+            for (int i = 0; i < n; i++)
+            {
+                int prev = (i - 1 + n) % n;
+                int next = (i + 1) % n;
+                var p1 = pts[prev]; var p0 = pts[i]; var p2 = pts[next];
+                var v1 = (p1 - p0); v1.Unitize();
+                var v2 = (p2 - p0); v2.Unitize();
+                // Half the interior angle; the dot product is clamped to [-1, 1] so rounding
+                // cannot push Acos out of range and return NaN.
+                double angle = Math.Acos(Math.Max(-1, Math.Min(1, v1 * v2))) / 2.0;
+                // Near-straight corners (half angle under 0.01 rad) get a plain line instead,
+                // since tan would explode the setback distance.
+                if (angle < 0.01)
+                {
+                    newCurves.Add(new Line(p0, p2).ToNurbsCurve());
+                    continue;
+                }
+                // Setback along each edge is r / tan(half angle); for a 90° corner the half angle
+                // is 45°, so r = 5 gives dist = 5.
+                double dist = r / Math.Tan(angle);
+                var p1f = p0 + v1 * dist;
+                var p2f = p0 + v2 * dist;
+                if (i > 0)
+                    newCurves.Add(new Line(pts[i == 0 ? n - 1 : i - 1], p1f).ToNurbsCurve());
+                // Three-point arc through the two setback points and the corner itself, not a
+                // tangent arc centred off the corner.
+                var arc = new Arc(p1f, p0, p2f);
+                if (arc.IsValid) newCurves.Add(arc.ToNurbsCurve());
+            }
+            if (newCurves.Count == 0) return Result.Failure;
+
+            // Joining uses model tolerance, so pieces whose ends do not meet within it stay as
+            // separate curves.
+            var jointed = Curve.JoinCurves(newCurves, doc.ModelAbsoluteTolerance);
+            var attr = new ObjectAttributes { LayerIndex = go.Object(0).Object().Attributes.LayerIndex };
+            if (jointed != null)
+                foreach (var jc in jointed) doc.Objects.AddCurve(jc, attr);
+            doc.Objects.Delete(go.Object(0).Object(), quiet: true);
+            doc.Views.Redraw();
+            RhinoApp.WriteLine($"SFillet: R={r:F2}mm");
+            return Result.Success;
+        }
+    }
+}

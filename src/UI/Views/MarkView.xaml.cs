@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RhinoTool.UI.Views
+{
+    public partial class MarkView : UserControl
+    {
+        public MarkView()
+        {
+            // Wires up the XAML content; no data context is set here.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RhinoTool.UI.Views
+{
+    public partial class SheetMetalView : UserControl
+    {
+        public SheetMetalView()
+        {
+            // Wires up the XAML content; no data context is set here.
+            InitializeComponent();
+        }
+    }
+}
