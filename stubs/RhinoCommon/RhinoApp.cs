@@ -1,0 +1,136 @@
+// Plain stand-in for the Rhino host API: the application, its command line and the macros it runs.
+using System.IO;
+using System.Text;
+using Rhino.Commands;
+
+namespace Rhino
+{
+    public static class RhinoApp
+    {
+        static readonly Stack<Queue<string>> s_macros = new Stack<Queue<string>>();
+        static readonly Dictionary<string, Func<string, Result>> s_builtIns = new Dictionary<string, Func<string, Result>>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Export"] = RunExport,
+            ["Print"] = EchoMacro,
+            ["Insert"] = EchoMacro,
+            ["RunPythonScript"] = EchoMacro,
+            ["Zebra"] = EchoMacro,
+        };
+
+        /// <summary>Where a prompt's answer comes from once the running macro has no words left:
+        /// the host reads standard input, a test hands its own lines. Null answers mean the input has ended.</summary>
+        public static Func<string> CommandLineReader { get; set; }
+
+        public static string Version => "8.0";
+
+        public static void WriteLine(string message) => Console.Out.WriteLine(message);
+        public static void WriteLine() => Console.Out.WriteLine();
+        public static void WriteLine(string format, params object[] args) => Console.Out.WriteLine(string.Format(format, args));
+        public static void Write(string message) => Console.Out.Write(message);
+        public static void Write(string format, params object[] args) => Console.Out.Write(string.Format(format, args));
+
+        /// <summary>Runs a macro: each word that names a command runs it, and the words after it answer its prompts.</summary>
+        public static bool RunScript(string script, bool echo)
+        {
+            var words = new Queue<string>(SplitWords(script));
+            s_macros.Push(words);
+            bool ok = true;
+            try
+            {
+                while (words.Count > 0)
+                {
+                    string word = words.Dequeue();
+                    string name = word.TrimStart('_', '-', '!');
+                    if (name.Length == 0) continue;
+                    Result r = RunCommand(name, script);
+                    if (r == Result.UnknownCommand)
+                    {
+                        WriteLine($"Unknown command: {name}");
+                        ok = false;
+                    }
+                }
+            }
+            finally
+            {
+                s_macros.Pop();
+            }
+            return ok;
+        }
+
+        public static bool RunScript(string script, string mruDisplayString, bool echo) => RunScript(script, echo);
+
+        /// <summary>Runs one command by its English name in the active document.</summary>
+        public static Result RunCommand(string name, string macro = null)
+        {
+            if (s_builtIns.TryGetValue(name, out var builtIn)) return builtIn(macro ?? name);
+            var cmd = Command.Find(name);
+            if (cmd == null) return Result.UnknownCommand;
+            var doc = RhinoDoc.ActiveDoc;
+            Result result = cmd.Run(doc, RunMode.Interactive);
+            return result;
+        }
+
+        /// <summary>The next answer to a prompt: the running macro's next word, else a line of input;
+        /// null when the input has ended.</summary>
+        public static string ReadAnswer(string prompt)
+        {
+            if (s_macros.Count > 0 && s_macros.Peek().Count > 0) return s_macros.Peek().Dequeue();
+            if (!string.IsNullOrEmpty(prompt)) WriteLine(prompt);
+            return CommandLineReader?.Invoke();
+        }
+
+        static IEnumerable<string> SplitWords(string script)
+        {
+            var sb = new StringBuilder();
+            bool quoted = false, any = false;
+            foreach (char c in script ?? string.Empty)
+            {
+                if (c == '"') { quoted = !quoted; any = true; continue; }
+                if (char.IsWhiteSpace(c) && !quoted)
+                {
+                    if (any) yield return sb.ToString();
+                    sb.Clear(); any = false;
+                    continue;
+                }
+                sb.Append(c); any = true;
+            }
+            if (any) yield return sb.ToString();
+        }
+
+        static string TakeRest()
+        {
+            var rest = new List<string>();
+            if (s_macros.Count > 0) while (s_macros.Peek().Count > 0) rest.Add(s_macros.Peek().Dequeue());
+            return string.Join(" ", rest);
+        }
+
+        static Result EchoMacro(string macro)
+        {
+            TakeRest();
+            WriteLine(macro.Trim());
+            return Result.Success;
+        }
+
+        // Rhino's Export, done plainly: the selected objects, one line each as List prints them.
+        static Result RunExport(string macro)
+        {
+            string path = ReadAnswer("Tên file xuất");
+            TakeRest();
+            WriteLine(macro.Trim());
+            if (string.IsNullOrEmpty(path)) return Result.Cancel;
+            var doc = RhinoDoc.ActiveDoc;
+            var lines = doc.Objects.GetSelectedObjects(false, false).Select(o => o.Describe());
+            File.WriteAllLines(path, lines);
+            return Result.Success;
+        }
+    }
+
+    /// <summary>A plug-in's saved settings, kept in memory for the session.</summary>
+    public class PersistentSettings
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public double GetDouble(string key, double defaultValue) => _values.TryGetValue(key, out var v) ? (double)v : defaultValue;
+        public void SetDouble(string key, double value) => _values[key] = value;
+    }
+}
