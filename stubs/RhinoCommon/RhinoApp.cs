@@ -21,7 +21,8 @@ namespace Rhino
         /// the host reads standard input, a test hands its own lines. Null answers mean the input has ended.</summary>
         public static Func<string> CommandLineReader { get; set; }
 
-        public static string Version => "8.0";
+        /// <summary>The result of the command that ran last.</summary>
+        public static Result LastCommandResult { get; private set; }
 
         public static void WriteLine(string message) => Console.Out.WriteLine(message);
         public static void WriteLine() => Console.Out.WriteLine();
@@ -62,12 +63,11 @@ namespace Rhino
         /// <summary>Runs one command by its English name in the active document.</summary>
         public static Result RunCommand(string name, string macro = null)
         {
-            if (s_builtIns.TryGetValue(name, out var builtIn)) return builtIn(macro ?? name);
+            if (s_builtIns.TryGetValue(name, out var builtIn)) return LastCommandResult = builtIn(macro ?? name);
             var cmd = Command.Find(name);
             if (cmd == null) return Result.UnknownCommand;
             var doc = RhinoDoc.ActiveDoc;
-            Result result = cmd.Run(doc, RunMode.Interactive);
-            return result;
+            return LastCommandResult = cmd.Run(doc, RunMode.Interactive);
         }
 
         /// <summary>The next answer to a prompt: the running macro's next word, else a line of input;

@@ -1,0 +1,44 @@
+using System.Reflection;
+using Rhino;
+using Rhino.Commands;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RhinoTool.Tests;
+
+/// <summary>
+/// Runs the plug-in as the host example does, behind the licence gate: a new document, every command
+/// of the plug-in registered, and a command line whose answers the test types.
+/// </summary>
+public abstract class HostTest : IDisposable
+{
+    readonly TextWriter _stdout = Console.Out;
+    readonly StringWriter _out = new StringWriter();
+    readonly Queue<string> _input = new Queue<string>();
+
+    protected HostTest()
+    {
+        Console.SetOut(_out);
+        Doc = RhinoDoc.New();
+        Command.ClearRegistry();
+        RhinoHost.Program.CreateCommands(typeof(RhinoTool.Commands.BaseCommand).Assembly);
+        RhinoApp.CommandLineReader = () => _input.Count > 0 ? _input.Dequeue() : null;
+    }
+
+    protected RhinoDoc Doc { get; }
+
+    /// <summary>What the command line has printed so far.</summary>
+    protected string Output => _out.ToString();
+
+    /// <summary>Types a command, then one line per answer; returns the command's result.</summary>
+    protected Result Run(string command, params string[] answers)
+    {
+        foreach (var a in answers) _input.Enqueue(a);
+        bool known = RhinoApp.RunScript(command, true);
+        _input.Clear();
+        return known ? RhinoApp.LastCommandResult : Result.UnknownCommand;
+    }
+
+    public void Dispose() => Console.SetOut(_stdout);
+}
