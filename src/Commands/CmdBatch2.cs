@@ -10,7 +10,6 @@ using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.DocObjects;
-using Rhino.FileIO;
 using RhinoTool.Core.Helpers;
 
 namespace RhinoTool.Commands

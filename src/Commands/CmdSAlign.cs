@@ -51,7 +51,7 @@ namespace RhinoTool.Commands
                 else if (ch == opB) delta.Y = bbox.Min.Y - b.Min.Y;
                 else if (ch == opCX) delta.X = bbox.Center.X - b.Center.X;
                 else if (ch == opCY) delta.Y = bbox.Center.Y - b.Center.Y;
-                doc.Objects.Transform(objRef.ObjectId, Transform.Translation(delta), quiet: true);
+                doc.Objects.Transform(objRef.ObjectId, Transform.Translation(delta), deleteOriginal: true);
             }
             doc.Views.Redraw();
             return Result.Success;

@@ -55,7 +55,7 @@ namespace RhinoTool.Commands
                 double current = byX ? items[i].Center.X : items[i].Center.Y;
                 double delta = target - current;
                 var v = byX ? new Vector3d(delta, 0, 0) : new Vector3d(0, delta, 0);
-                doc.Objects.Transform(items[i].Ref.ObjectId, Transform.Translation(v), quiet: true);
+                doc.Objects.Transform(items[i].Ref.ObjectId, Transform.Translation(v), deleteOriginal: true);
             }
             doc.Views.Redraw();
             RhinoApp.WriteLine($"SDistribute: {items.Count} objects, step={step:F2}");

@@ -45,7 +45,7 @@ namespace RhinoTool.Commands
             var delta = new Vector3d(gx.Number(), gy.Number(), dz);
             var tr = Transform.Translation(delta);
             foreach (var objRef in go.Objects())
-                doc.Objects.Transform(objRef.ObjectId, tr, quiet: true);
+                doc.Objects.Transform(objRef.ObjectId, tr, deleteOriginal: true);
             doc.Views.Redraw();
             RhinoApp.WriteLine($"SMove: Δ({gx.Number():F2}, {gy.Number():F2}, {dz:F2})");
             return Result.Success;

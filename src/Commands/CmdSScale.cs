@@ -72,7 +72,7 @@ namespace RhinoTool.Commands
             // A negative or zero input is not rejected and produces a mirrored or collapsed scale.
             var tr = Transform.Scale(center, scaleFactor);
             foreach (var objRef in go.Objects())
-                doc.Objects.Transform(objRef.ObjectId, tr, quiet: true);
+                doc.Objects.Transform(objRef.ObjectId, tr, deleteOriginal: true);
             doc.Views.Redraw();
             RhinoApp.WriteLine($"SScale: x{scaleFactor:F4} từ tâm bbox");
             return Result.Success;

@@ -6,7 +6,6 @@ using Rhino.Geometry;
 using Rhino.DocObjects;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using Rhino.Runtime;
 
 namespace RhinoTool.Commands
 {

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RhinoTool.Core.Helpers;
 using RhinoTool.Core.Constants;
-using RhinoTool.Core.Models;
 
 namespace RhinoTool.Commands
 {
@@ -464,6 +463,89 @@ namespace RhinoTool.Commands
 
             doc.Views.Redraw();
             RhinoApp.WriteLine($"QStairSection: {nSteps} bậc  {tread:F0}×{riser:F0}  Góc={slope:F1}°");
+            return Result.Success;
+        }
+    }
+    // ============================================================
+    // BOM TABLE
+    // ============================================================
+
+    /// <summary>
+    /// BOMTable — đặt bảng vật tư (lines + text, layer BOM) vào bản vẽ từ các nhãn item
+    /// (text / text dot dạng PNL-001 hoặc PNL-001×N) như AutoBOM đọc.
+    /// </summary>
+    public class CmdBOMTable : Command
+    {
+        public override string EnglishName => "BOMTable";
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+            // --- 1. Gom nhãn item và cộng số lượng ---
+            var items = new SortedDictionary<string, int>(StringComparer.Ordinal);
+            foreach (var obj in doc.Objects)
+            {
+                string label = (obj.Geometry as TextEntity)?.PlainText ?? (obj.Geometry as TextDot)?.Text;
+                label = label?.Trim();
+                if (string.IsNullOrEmpty(label) ||
+                    !BomConstants.ItemPrefixes.Any(p => label.StartsWith(p, StringComparison.OrdinalIgnoreCase))) continue;
+
+                string code = label;
+                int qty = 1;
+                int sep = label.IndexOf('×');
+                if (sep > 0)
+                {
+                    code = label.Substring(0, sep).Trim();
+                    if (!int.TryParse(label.Substring(sep + 1).Trim(), out qty)) qty = 1;
+                }
+                items[code] = items.TryGetValue(code, out int q) ? q + qty : qty;
+            }
+
+            if (items.Count == 0)
+            {
+                RhinoApp.WriteLine("BOMTable: Không tìm thấy item nào (cần nhãn dạng PNL-001, WP-A01...).");
+                return Result.Nothing;
+            }
+
+            // --- 2. Điểm đặt bảng (góc trên trái) ---
+            var gp = new GetPoint();
+            gp.SetCommandPrompt("Điểm đặt bảng BOM (góc trên trái)");
+            gp.Get();
+            if (gp.CommandResult() != Result.Success) return gp.CommandResult();
+            var origin = gp.Point();
+
+            // --- 3. Vẽ bảng: No. | Item | Qty ---
+            var attr = new ObjectAttributes { LayerIndex = LayerHelper.BOM(doc) };
+            double rowH = 8.0;
+            double[] colX = { 0, 15, 75, 95 };
+            int rows = items.Count + 1;
+            double height = rows * rowH;
+
+            for (int r = 0; r <= rows; r++)
+                doc.Objects.AddLine(new Point3d(origin.X, origin.Y - r * rowH, 0),
+                                    new Point3d(origin.X + colX[3], origin.Y - r * rowH, 0), attr);
+            foreach (double x in colX)
+                doc.Objects.AddLine(new Point3d(origin.X + x, origin.Y, 0),
+                                    new Point3d(origin.X + x, origin.Y - height, 0), attr);
+
+            void Cell(int row, int col, string text) =>
+                doc.Objects.AddText(DimHelper.MakeText(text,
+                    new Point3d(origin.X + (colX[col] + colX[col + 1]) / 2, origin.Y - (row + 0.5) * rowH, 0),
+                    rowH * 0.45, TextJustification.MiddleCenter), attr);
+
+            Cell(0, 0, "No.");
+            Cell(0, 1, "Item");
+            Cell(0, 2, "Qty");
+            int no = 1;
+            foreach (var kv in items)
+            {
+                Cell(no, 0, no.ToString());
+                Cell(no, 1, kv.Key);
+                Cell(no, 2, kv.Value.ToString());
+                no++;
+            }
+
+            doc.Views.Redraw();
+            RhinoApp.WriteLine($"BOMTable: {items.Count} items, tổng {items.Values.Sum()} cái.");
             return Result.Success;
         }
     }

@@ -97,32 +97,45 @@ namespace Rhino.Display
             return true;
         }
     }
+}
 
+namespace Rhino.DocObjects
+{
     /// <summary>What a named view keeps of a viewport.</summary>
     public class ViewportInfo
     {
-        readonly DefinedViewportProjection _projection;
+        readonly Rhino.Display.DefinedViewportProjection _projection;
         readonly BoundingBox _zoom;
         readonly ConstructionPlane _cplane;
 
-        public ViewportInfo(RhinoViewport viewport)
+        /// <summary>A camera of its own (Make2D views): location, direction, up and projection.</summary>
+        public ViewportInfo() { }
+
+        public Point3d CameraLocation { get; private set; }
+        public Vector3d CameraDirection { get; private set; }
+        public Vector3d CameraUp { get; private set; }
+        public bool IsParallelProjection { get; private set; }
+
+        public bool SetCameraLocation(Point3d location) { CameraLocation = location; return true; }
+        public bool SetCameraDirection(Vector3d direction) { CameraDirection = direction; return true; }
+        public bool SetCameraUp(Vector3d up) { CameraUp = up; return true; }
+        public bool ChangeToParallelProjection(bool symmetricFrustum) { IsParallelProjection = true; return true; }
+
+        public ViewportInfo(Rhino.Display.RhinoViewport viewport)
         {
             _projection = viewport.Projection;
             _zoom = viewport.ZoomBox;
             _cplane = viewport.GetConstructionPlane();
         }
 
-        internal void ApplyTo(RhinoViewport viewport)
+        internal void ApplyTo(Rhino.Display.RhinoViewport viewport)
         {
             viewport.SetProjection(_projection, null, false);
             viewport.ZoomBox = _zoom;
             viewport.SetConstructionPlane(_cplane);
         }
     }
-}
 
-namespace Rhino.DocObjects
-{
     public class ConstructionPlane
     {
         public Plane Plane { get; set; } = Plane.WorldXY;

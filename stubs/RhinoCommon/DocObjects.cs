@@ -12,7 +12,7 @@ namespace Rhino.DocObjects
         TextDot = 0x2000, Grip = 0x4000, Detail = 0x8000, Hatch = 0x10000, MorphControl = 0x20000,
         SubD = 0x40000, BrepLoop = 0x80000, PolysrfFilter = 0x200000, EdgeFilter = 0x400000,
         PolyedgeFilter = 0x800000, MeshVertex = 0x01000000, MeshEdge = 0x02000000, MeshFace = 0x04000000,
-        Cage = 0x08000000, Phantom = 0x10000000, ClipPlane = 0x20000000, Extrusion = 0x40000000,
+        Cage = 0x08000000, AnnotationText = Annotation, Phantom = 0x10000000, ClipPlane = 0x20000000, Extrusion = 0x40000000,
         AnyObject = 0xFFFFFFFF
     }
 
@@ -34,6 +34,7 @@ namespace Rhino.DocObjects
         public int GroupCount => _groups.Count;
 
         public void AddToGroup(int groupIndex) { if (!_groups.Contains(groupIndex)) _groups.Add(groupIndex); }
+        public void RemoveFromGroup(int groupIndex) => _groups.Remove(groupIndex);
         public int[] GetGroupList() => _groups.Count == 0 ? null : _groups.ToArray();
         public bool SetUserString(string key, string value) { _userStrings[key] = value; return true; }
         public string GetUserString(string key) => _userStrings.TryGetValue(key, out var v) ? v : null;
@@ -128,6 +129,14 @@ namespace Rhino.DocObjects
         public override string ToString() => Describe();
     }
 
+    /// <summary>A text object of the document.</summary>
+    public class TextObject : RhinoObject
+    {
+        internal TextObject(RhinoDoc doc, TextEntity text, ObjectAttributes attributes, uint number) : base(doc, text, attributes, number) { }
+
+        public TextEntity TextGeometry => Geometry as TextEntity;
+    }
+
     /// <summary>A reference to a document object, as a pick returns it.</summary>
     public class ObjRef
     {
@@ -137,6 +146,8 @@ namespace Rhino.DocObjects
         public ObjRef(RhinoDoc doc, Guid id) { _object = doc.Objects.FindId(id); }
 
         public Guid ObjectId => _object?.Id ?? Guid.Empty;
+        /// <summary>Where the object was clicked; objects picked by number on the command line have none.</summary>
+        public Point3d SelectionPoint() => Point3d.Unset;
         public RhinoObject Object() => _object;
         public GeometryBase Geometry() => _object?.Geometry;
         public Curve Curve() => _object?.Geometry as Curve;
@@ -175,6 +186,7 @@ namespace Rhino.DocObjects
         public Guid Id { get; } = Guid.NewGuid();
         public string Name { get; set; }
         public string Description { get; set; }
+        public int ObjectCount => GeometryList.Count;
         public Point3d BasePoint { get; internal set; }
         public bool IsDeleted { get; internal set; }
     }
@@ -191,6 +203,6 @@ namespace Rhino.DocObjects
     public class ViewInfo
     {
         public string Name { get; set; }
-        public Rhino.Display.ViewportInfo Viewport { get; set; }
+        public ViewportInfo Viewport { get; set; }
     }
 }

@@ -84,7 +84,7 @@ namespace Rhino
         {
             if (geometry == null || !geometry.IsValid) return Guid.Empty;
             var a = attributes?.Duplicate() ?? new ObjectAttributes { LayerIndex = _doc.Layers.CurrentLayerIndex };
-            var obj = new RhinoObject(_doc, geometry, a, ++_next);
+            var obj = geometry is TextEntity text ? new TextObject(_doc, text, a, ++_next) : new RhinoObject(_doc, geometry, a, ++_next);
             _objects.Add(obj);
             return obj.Id;
         }
@@ -316,7 +316,7 @@ namespace Rhino
         }
     }
 
-    public class HatchPatternTable
+    public class HatchPatternTable : IEnumerable<HatchPattern>
     {
         readonly List<HatchPattern> _patterns = new List<HatchPattern>
         {
@@ -329,6 +329,9 @@ namespace Rhino
         public HatchPattern FindName(string name) => _patterns.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
         public int Find(string name, bool ignoreDeleted) => FindName(name)?.Index ?? -1;
         public int Count => _patterns.Count;
+
+        public IEnumerator<HatchPattern> GetEnumerator() => _patterns.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }
 
