@@ -24,7 +24,7 @@ namespace RhinoHost
         /// <summary>Creates the plug-in and calls its load; only a load that succeeds makes its commands available.</summary>
         public static PlugIn LoadPlugIn(Assembly assembly)
         {
-            var type = assembly.GetTypes().First(t => typeof(PlugIn).IsAssignableFrom(t) && !t.IsAbstract);
+            var type = LoadableTypes(assembly).First(t => typeof(PlugIn).IsAssignableFrom(t) && !t.IsAbstract);
             var plugIn = (PlugIn)Activator.CreateInstance(type);
             var code = plugIn.Load(out string errorMessage);
             if (code != LoadReturnCode.Success)
@@ -39,8 +39,15 @@ namespace RhinoHost
         /// <summary>Creates each public command class of the assembly, which registers it by its English name.</summary>
         public static void CreateCommands(Assembly assembly)
         {
-            foreach (var t in assembly.GetExportedTypes().Where(t => typeof(Command).IsAssignableFrom(t) && !t.IsAbstract))
+            foreach (var t in LoadableTypes(assembly).Where(t => t.IsPublic && typeof(Command).IsAssignableFrom(t) && !t.IsAbstract))
                 Activator.CreateInstance(t);
+        }
+
+        /// <summary>The assembly's types that load here: the WPF views don't, without the Windows desktop runtime.</summary>
+        static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
 
         public static int Main(string[] args)
