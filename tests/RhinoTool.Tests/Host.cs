@@ -22,7 +22,7 @@ public abstract class HostTest : IDisposable
         Console.SetOut(_out);
         Doc = RhinoDoc.New();
         Command.ClearRegistry();
-        RhinoHost.Program.CreateCommands(typeof(RhinoTool.Commands.BaseCommand).Assembly);
+        RhinoHost.Program.CreateCommands(typeof(RhinoTool.RHTool).Assembly);
         RhinoApp.CommandLineReader = () => _input.Count > 0 ? _input.Dequeue() : null;
     }
 
