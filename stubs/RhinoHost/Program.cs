@@ -24,7 +24,7 @@ namespace RhinoHost
         /// <summary>Creates the plug-in and calls its load; only a load that succeeds makes its commands available.</summary>
         public static PlugIn LoadPlugIn(Assembly assembly)
         {
-            var type = assembly.GetTypes().First(t => typeof(PlugIn).IsAssignableFrom(t) && !t.IsAbstract);
+            var type = LoadableTypes(assembly).First(t => typeof(PlugIn).IsAssignableFrom(t) && !t.IsAbstract);
             var plugIn = (PlugIn)Activator.CreateInstance(type);
             var code = plugIn.Load(out string errorMessage);
             if (code != LoadReturnCode.Success)
@@ -39,8 +39,18 @@ namespace RhinoHost
         /// <summary>Creates each public command class of the assembly, which registers it by its English name.</summary>
         public static void CreateCommands(Assembly assembly)
         {
-            foreach (var t in assembly.GetExportedTypes().Where(t => typeof(Command).IsAssignableFrom(t) && !t.IsAbstract))
+            foreach (var t in LoadableTypes(assembly).Where(t => t.IsVisible && typeof(Command).IsAssignableFrom(t) && !t.IsAbstract))
                 Activator.CreateInstance(t);
+        }
+
+        /// <summary>
+        /// The plug-in's types that load here: its WPF views cannot, since the WPF assemblies are not
+        /// on this machine's runtime.
+        /// </summary>
+        static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null); }
         }
 
         public static int Main(string[] args)
