@@ -152,7 +152,8 @@ namespace Rhino.DocObjects
         public GeometryBase Geometry() => _object?.Geometry;
         public Curve Curve() => _object?.Geometry as Curve;
         public Brep Brep() => _object?.Geometry switch { Brep b => b, Extrusion e => e.ToBrep(), _ => null };
-        public Surface Surface() => _object?.Geometry as Surface ?? (_object?.Geometry as Brep)?.Faces.FirstOrDefault();
+        /// <summary>The surface of a surface object or of a one-face Brep; null for a polysurface picked whole.</summary>
+        public Surface Surface() => _object?.Geometry as Surface ?? (_object?.Geometry is Brep { Faces.Count: 1 } b ? b.Faces[0] : null);
         public Mesh Mesh() => _object?.Geometry as Mesh;
         public TextEntity TextEntity() => _object?.Geometry as TextEntity;
     }
