@@ -78,6 +78,9 @@ namespace Rhino.Input.Custom
             }
         }
 
+        /// <summary>Ends the get without asking, as a pre-selection does; its result is then the command's.</summary>
+        protected GetResult Done(GetResult result) => _result = result;
+
         GetResult? Interpret(string answer)
         {
             _option = null;
@@ -236,7 +239,7 @@ namespace Rhino.Input.Custom
                 if (pre.Length >= _min && (_max <= 0 || pre.Length <= _max))
                 {
                     _objects = pre.Select(o => new ObjRef(o)).ToArray();
-                    return GetResult.Object;
+                    return Done(GetResult.Object);
                 }
             }
             return Ask();
