@@ -92,7 +92,7 @@ public class CmdSelDup : Command
 
     /// <summary>
     /// Chọn các object lặp lại hình học của một object trước đó (cùng loại, cùng bounding box và
-    /// cùng chiều dài trong dung sai).
+    /// cùng chiều dài trong dung sai; text phải cùng nội dung).
     /// </summary>
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
@@ -124,6 +124,8 @@ public class CmdSelDup : Command
         if (ba.Min.DistanceTo(bb.Min) > tol || ba.Max.DistanceTo(bb.Max) > tol) return false;
         if (a.Geometry is Curve ca && b.Geometry is Curve cb)
             return Math.Abs(ca.GetLength() - cb.GetLength()) <= tol;
+        if (a.Geometry is AnnotationBase ta && b.Geometry is AnnotationBase tb) return ta.PlainText == tb.PlainText;
+        if (a.Geometry is TextDot da && b.Geometry is TextDot db) return da.Text == db.Text;
         return true;
     }
 }
