@@ -43,6 +43,9 @@ namespace Rhino.Input.Custom
 
         public GetResult Result() => _result;
 
+        /// <summary>Records the result of a get answered without a prompt (e.g. from the pre-selection).</summary>
+        protected GetResult SetResult(GetResult result) => _result = result;
+
         public Result CommandResult() => _result switch
         {
             GetResult.Cancel or GetResult.NoResult => Commands.Result.Cancel,
@@ -77,9 +80,6 @@ namespace Rhino.Input.Custom
                 RhinoApp.WriteLine($"Không hiểu \"{answer}\".");
             }
         }
-
-        /// <summary>Ends the get without asking, as a pre-selection does; its result is then the command's.</summary>
-        protected GetResult Done(GetResult result) => _result = result;
 
         GetResult? Interpret(string answer)
         {
@@ -239,7 +239,7 @@ namespace Rhino.Input.Custom
                 if (pre.Length >= _min && (_max <= 0 || pre.Length <= _max))
                 {
                     _objects = pre.Select(o => new ObjRef(o)).ToArray();
-                    return Done(GetResult.Object);
+                    return SetResult(GetResult.Object);
                 }
             }
             return Ask();
