@@ -50,7 +50,7 @@ namespace Rhino.Geometry
             return i;
         }
 
-        public override bool IsValid => Segs.Count > 0 && GetLength() > RhinoMath.ZeroTolerance;
+        public override bool IsValid => Segs.Count > 0 && GetLength() > RhinoMath.ZeroTolerance && Segs.All(s => s.Start.IsValid && s.End.IsValid);
         public Point3d PointAtStart => Segs.Count == 0 ? Point3d.Unset : Segs[0].Start;
         public Point3d PointAtEnd => Segs.Count == 0 ? Point3d.Unset : Segs[Segs.Count - 1].End;
         public bool IsClosed => Segs.Count > 0 && PointAtStart.DistanceTo(PointAtEnd) <= 1e-8 * (1 + GetLength());
