@@ -1,6 +1,7 @@
 // Plain stand-in for the Rhino host API: geometry base class and curves (line, polyline, arc, NURBS, poly curves).
 // Every curve is kept as a chain of line and arc pieces (a spline as a polyline through its points). Curve
-// booleans are kernel operations that the stand-in does not perform: they return an empty array.
+// booleans are kernel operations that the stand-in does not perform: they return an empty array; so are offsets,
+// extensions and splits of smooth (freeform) curves, which return null.
 namespace Rhino.Geometry
 {
     public enum CurveEnd { None = 0, Start = 1, End = 2, Both = 3 }
@@ -108,6 +109,7 @@ namespace Rhino.Geometry
         /// <summary>Cuts the curve at the parameters; a closed curve is cut into as many pieces as parameters.</summary>
         public Curve[] Split(IEnumerable<double> t)
         {
+            if (Smooth) return null;   // freeform: a kernel operation
             double n = Segs.Count;
             const double eps = 1e-9;
             var ts = t.Select(x => IsClosed && Math.Abs(x - n) <= eps ? 0 : x)
@@ -167,7 +169,7 @@ namespace Rhino.Geometry
         /// </summary>
         public Curve[] Offset(Plane plane, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
         {
-            if (Segs.Count == 0) return null;
+            if (Segs.Count == 0 || Smooth) return null;   // freeform: a kernel operation
             var n = plane.ZAxis;
             var off = new List<Seg>();
             foreach (var s in Segs)
@@ -220,7 +222,7 @@ namespace Rhino.Geometry
         /// </summary>
         public Curve Extend(CurveEnd side, CurveExtensionStyle style, IEnumerable<GeometryBase> geometry)
         {
-            if (Segs.Count == 0 || IsClosed) return null;
+            if (Segs.Count == 0 || IsClosed || Smooth) return null;   // freeform: a kernel operation
             var targets = geometry.OfType<Curve>().Where(c => !ReferenceEquals(c, this)).SelectMany(c => c.Segs).ToList();
             var segs = new List<Seg>(Segs);
             bool any = false;
