@@ -43,6 +43,9 @@ namespace Rhino.Input.Custom
 
         public GetResult Result() => _result;
 
+        /// <summary>Records the result of a get answered without a prompt (e.g. from the pre-selection).</summary>
+        protected GetResult SetResult(GetResult result) => _result = result;
+
         public Result CommandResult() => _result switch
         {
             GetResult.Cancel or GetResult.NoResult => Commands.Result.Cancel,
@@ -236,7 +239,7 @@ namespace Rhino.Input.Custom
                 if (pre.Length >= _min && (_max <= 0 || pre.Length <= _max))
                 {
                     _objects = pre.Select(o => new ObjRef(o)).ToArray();
-                    return GetResult.Object;
+                    return SetResult(GetResult.Object);
                 }
             }
             return Ask();
