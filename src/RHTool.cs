@@ -42,13 +42,19 @@ namespace RhinoTool
             PluginSettings.Load();
 
             // Register the Main Panel
-            // Note: Use RegisterPanel instead of RegisterDockBarPanel in recent Rhino versions
-            var icon = RhinoTool.Core.Helpers.ResourceHelper.GetIconFromWpfResource("RhinoTool", "Icons/RHTool.ico");
-            Rhino.UI.Panels.RegisterPanel(this, typeof(RhinoTool.UI.Views.MainPanelView), "XTool", icon);
+            RegisterMainPanel();
             
             RhinoApp.WriteLine($"[{Name}] Tải thành công!");
 
             return LoadReturnCode.Success;
+        }
+
+        // Kept out of OnLoad, so that the licence check runs where the WPF and icon types can't load.
+        private void RegisterMainPanel()
+        {
+            // Note: Use RegisterPanel instead of RegisterDockBarPanel in recent Rhino versions
+            var icon = RhinoTool.Core.Helpers.ResourceHelper.GetIconFromWpfResource("RhinoTool", "Icons/RHTool.ico");
+            Rhino.UI.Panels.RegisterPanel(this, typeof(RhinoTool.UI.Views.MainPanelView), "XTool", icon);
         }
 
         protected override void OnShutdown()

@@ -23,9 +23,12 @@ namespace RhinoTool.UI.Licensing
             if (IsValid()) return true;
             if (silent) return false;
 
-            new Views.LicenseInputWindow().ShowDialog();
+            ShowActivationWindow();
             return IsValid();
         }
+
+        // The WPF window is reached only from here, so the silent check runs without WPF.
+        private static void ShowActivationWindow() => new Views.LicenseInputWindow().ShowDialog();
 
         private static bool IsValid()
         {
