@@ -78,6 +78,9 @@ namespace Rhino.Input.Custom
             }
         }
 
+        /// <summary>Keeps the result of a get answered without a prompt (pre-selected objects).</summary>
+        protected GetResult Answered(GetResult result) => _result = result;
+
         GetResult? Interpret(string answer)
         {
             _option = null;
@@ -236,7 +239,7 @@ namespace Rhino.Input.Custom
                 if (pre.Length >= _min && (_max <= 0 || pre.Length <= _max))
                 {
                     _objects = pre.Select(o => new ObjRef(o)).ToArray();
-                    return GetResult.Object;
+                    return Answered(GetResult.Object);
                 }
             }
             return Ask();
