@@ -480,10 +480,12 @@ namespace RhinoTool.Commands
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            // --- 1. Gom nhãn item và cộng số lượng ---
+            // --- 1. Gom nhãn item và cộng số lượng (bỏ qua các bảng BOM đã đặt, trên layer BOM) ---
+            var attr = new ObjectAttributes { LayerIndex = LayerHelper.BOM(doc) };
             var items = new SortedDictionary<string, int>(StringComparer.Ordinal);
             foreach (var obj in doc.Objects)
             {
+                if (obj.Attributes.LayerIndex == attr.LayerIndex) continue;
                 string label = (obj.Geometry as TextEntity)?.PlainText ?? (obj.Geometry as TextDot)?.Text;
                 label = label?.Trim();
                 if (string.IsNullOrEmpty(label) ||
@@ -514,7 +516,6 @@ namespace RhinoTool.Commands
             var origin = gp.Point();
 
             // --- 3. Vẽ bảng: No. | Item | Qty ---
-            var attr = new ObjectAttributes { LayerIndex = LayerHelper.BOM(doc) };
             double rowH = 8.0;
             double[] colX = { 0, 15, 75, 95 };
             int rows = items.Count + 1;

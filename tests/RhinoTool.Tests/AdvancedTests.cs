@@ -129,6 +129,8 @@ public class AdvancedTests : HostTest
         Assert.Equal(9, On("BOM").Count(o => o.Geometry is Curve));
         Assert.Equal(new[] { "No.", "Item", "Qty", "1", "PNL-001", "2", "2", "WP-A01", "1", "3", "pnl-001", "1" }, Texts("BOM"));
         Assert.Contains("BOMTable: 3 items, tổng 4 cái.", Output);
+        Run("BOMTable", "0,-50");
+        Assert.Equal(2, Output.Split("tổng 4 cái").Length - 1);
     }
 
     [Fact]
