@@ -40,5 +40,5 @@ public abstract class HostTest : IDisposable
         return known ? RhinoApp.LastCommandResult : Result.UnknownCommand;
     }
 
-    public void Dispose() => Console.SetOut(_stdout);
+    public virtual void Dispose() => Console.SetOut(_stdout);
 }
