@@ -26,8 +26,6 @@ namespace Rhino.Commands
         }
 
         public abstract string EnglishName { get; }
-        public virtual string LocalName => EnglishName;
-        public Guid Id => GetType().GUID;
 
         protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
@@ -37,11 +35,9 @@ namespace Rhino.Commands
         public static Command Find(string englishName) =>
             englishName != null && s_registry.TryGetValue(englishName, out var c) ? c : null;
 
-        public static IEnumerable<Command> Registered => s_registry.Values;
 
         /// <summary>Forgets every registered command (a fresh host session).</summary>
         public static void ClearRegistry() => s_registry.Clear();
 
-        public static bool IsValidCommandName(string name) => Find(name) != null;
     }
 }

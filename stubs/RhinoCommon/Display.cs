@@ -141,7 +141,6 @@ namespace Rhino.DocObjects
         public Plane Plane { get; set; } = Plane.WorldXY;
         public double GridSpacing { get; set; } = 1.0;
         public double SnapSpacing { get; set; } = 1.0;
-        public int GridLineCount { get; set; } = 70;
         public string Name { get; set; }
 
         public ConstructionPlane Duplicate() => (ConstructionPlane)MemberwiseClone();
@@ -153,7 +152,5 @@ namespace Rhino.ApplicationSettings
     public static class ModelAidSettings
     {
         public static bool GridSnap { get; set; }
-        public static bool Ortho { get; set; }
-        public static bool Osnap { get; set; }
     }
 }

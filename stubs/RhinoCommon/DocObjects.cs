@@ -23,7 +23,6 @@ namespace Rhino.DocObjects
     public class ObjectAttributes
     {
         List<int> _groups = new List<int>();
-        Dictionary<string, string> _userStrings = new Dictionary<string, string>();
 
         public int LayerIndex { get; set; }
         public string Name { get; set; }
@@ -36,14 +35,11 @@ namespace Rhino.DocObjects
         public void AddToGroup(int groupIndex) { if (!_groups.Contains(groupIndex)) _groups.Add(groupIndex); }
         public void RemoveFromGroup(int groupIndex) => _groups.Remove(groupIndex);
         public int[] GetGroupList() => _groups.Count == 0 ? null : _groups.ToArray();
-        public bool SetUserString(string key, string value) { _userStrings[key] = value; return true; }
-        public string GetUserString(string key) => _userStrings.TryGetValue(key, out var v) ? v : null;
 
         public ObjectAttributes Duplicate()
         {
             var a = (ObjectAttributes)MemberwiseClone();
             a._groups = new List<int>(_groups);
-            a._userStrings = new Dictionary<string, string>(_userStrings);
             return a;
         }
     }
@@ -65,7 +61,6 @@ namespace Rhino.DocObjects
         public GeometryBase Geometry { get; internal set; }
         public ObjectAttributes Attributes { get; set; }
         public bool IsDeleted { get; internal set; }
-        public bool IsSelected(bool checkSubObjects) => Selected;
         internal bool Selected { get; set; }
         public string Name => Attributes.Name;
 
@@ -169,7 +164,6 @@ namespace Rhino.DocObjects
         public bool IsLocked { get; set; }
         public bool IsDeleted { get; internal set; }
         public double PlotWeight { get; set; }
-        public Guid ParentLayerId { get; set; } = Guid.Empty;
 
         public bool CommitChanges() => true;
     }
@@ -198,7 +192,6 @@ namespace Rhino.DocObjects
         public Guid Id { get; } = Guid.NewGuid();
         public string Name { get; set; } = "Default";
         public double TextHeight { get; set; } = 2.5;
-        public double ArrowLength { get; set; } = 2.5;
     }
 
     public class ViewInfo

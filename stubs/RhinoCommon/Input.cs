@@ -16,7 +16,6 @@ namespace Rhino.Input.Custom
         internal CommandLineOption(int index, string englishName) { Index = index; EnglishName = englishName; }
         public int Index { get; }
         public string EnglishName { get; }
-        public string LocalName => EnglishName;
     }
 
     public abstract class GetBaseClass : IDisposable

@@ -10,7 +10,6 @@ namespace Rhino.PlugIns
         PersistentSettings _settings;
 
         public string Name => GetType().Assembly.GetName().Name;
-        public Guid Id => GetType().GUID;
         public PersistentSettings Settings => _settings ??= new PersistentSettings();
         public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
 

@@ -5,7 +5,6 @@ using Rhino.Geometry;
 
 namespace Rhino
 {
-    public enum UnitSystem { None = 0, Millimeters = 2, Centimeters = 3, Meters = 4, Inches = 8, Feet = 9 }
 
     public class RhinoDoc
     {
@@ -36,8 +35,6 @@ namespace Rhino
         public HatchPatternTable HatchPatterns { get; } = new HatchPatternTable();
         public ViewTable Views { get; }
         public double ModelAbsoluteTolerance { get; set; } = 0.001;
-        public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180.0;
-        public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Millimeters;
         /// <summary>Where the document is saved; empty until it is.</summary>
         public string Path { get; set; } = string.Empty;
         public string Name => string.IsNullOrEmpty(Path) ? string.Empty : System.IO.Path.GetFileName(Path);

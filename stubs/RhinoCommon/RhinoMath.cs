@@ -7,13 +7,10 @@ namespace Rhino
         public const int UnsetIntIndex = -2147483647;
         public const double ZeroTolerance = 2.3283064365386963e-10;
         public const double SqrtEpsilon = 1.490116119385000000e-8;
-        public const double DefaultAngleTolerance = Math.PI / 180.0;
 
-        public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;
         public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
         public static double Clamp(double value, double min, double max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-        public static bool EpsilonEquals(double x, double y, double epsilon) => Math.Abs(x - y) <= epsilon;
     }
 }

@@ -20,7 +20,6 @@ namespace Rhino.UI
 
         public static void OpenPanelAsSibling(Guid panelId, Guid siblingPanelId) => s_open.Add(panelId);
 
-        public static void OpenPanel(Guid panelId) => s_open.Add(panelId);
 
         public static void ClosePanel(Guid panelId) => s_open.Remove(panelId);
     }
