@@ -39,14 +39,12 @@ namespace RhinoTool.Commands
             double bulge = gn.Number();
 
             double chord = p1.DistanceTo(p2);
-            // Radius from chord c and bulge b is c(1+b²)/(4|b|); chord 10 with bulge 0.5 gives r =
-            // 6.25. A bulge of 0 divides by zero.
-            double r = chord * (1 + bulge * bulge) / (4 * Math.Abs(bulge));
             double mx = (p1.X + p2.X) / 2;
             double my = (p1.Y + p2.Y) / 2;
-            // Distance from the chord midpoint to the arc's third point; with r = 6.25 and
-            // half-chord 5 this is 3.75.
-            double h = Math.Sqrt(r * r - chord * chord / 4);
+            // Distance from the chord midpoint to the arc's third point, the sagitta: bulge times
+            // half-chord; chord 10 with bulge 0.5 gives 2.5 (an arc of radius 6.25). A bulge of 0
+            // puts the three points on one line, and no arc is made.
+            double h = Math.Abs(bulge) * chord / 2;
             double dx = p2.X - p1.X, dy = p2.Y - p1.Y;
             double len = chord;
             // Unit normal to the chord in XY; coincident end points make the length zero.

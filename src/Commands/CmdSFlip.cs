@@ -37,18 +37,18 @@ public class CmdSFlip : Command
         // Option() is null when the prompt ends without picking an option, so the null-conditional
         // makes any such outcome fall through to the mirror about the Y axis.
         if (gop.Option()?.Index == oX)
-            xform = Transform.Mirror(center, Vector3d.YAxis); // flip horizontal = mirror qua trục Y
+            xform = Transform.Mirror(center, Vector3d.XAxis); // flip horizontal = mirror qua trục Y
         else if (gop.Option()?.Index == oY)
-            xform = Transform.Mirror(center, Vector3d.XAxis); // flip vertical = mirror qua trục X
+            xform = Transform.Mirror(center, Vector3d.YAxis); // flip vertical = mirror qua trục X
         else if (gop.Option()?.Index == oKeep)
         {
             // KeepOriginal picks no axis of its own; it always mirrors about the Y axis, as FlipX
             // does.
             keepOriginal = true;
-            xform = Transform.Mirror(center, Vector3d.YAxis);
+            xform = Transform.Mirror(center, Vector3d.XAxis);
         }
         else
-            xform = Transform.Mirror(center, Vector3d.YAxis);
+            xform = Transform.Mirror(center, Vector3d.XAxis);
 
         foreach (var objRef in go.Objects())
         {

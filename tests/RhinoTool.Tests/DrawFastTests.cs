@@ -81,8 +81,9 @@ public class DrawFastTests : HostTest
     {
         Assert.Equal(Result.Success, Run("QArc", "0,0", "10,0", "0.5"));
         Assert.Equal(Result.Success, Run("QArc", "0,0", "10,0", "-0.5"));
-        Box(1, 0, 0, 10, 3.75);
-        Box(2, 0, -3.75, 10, 0);
+        Box(1, 0, 0, 10, 2.5);
+        Box(2, 0, -2.5, 10, 0);
+        Assert.Equal(6.25, ((ArcCurve)C(1)).Arc.Radius, 9);
     }
 
     [Fact]

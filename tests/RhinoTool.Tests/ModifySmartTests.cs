@@ -117,11 +117,11 @@ public class ModifySmartTests : HostTest
     {
         Doc.Objects.AddLine(P(0, 0), P(10, 2));
         Assert.Equal(Result.Success, Run("SFlip", "1", "FlipX"));
-        // FlipX mirrors in the plane whose normal is the Y axis, through the box centre.
-        Assert.Equal(P(0, 2), C(1).PointAtStart);
+        // FlipX flips horizontally (about the Y axis) through the box centre.
+        Assert.Equal(P(10, 0), C(1).PointAtStart);
         Assert.Equal(Result.Success, Run("SFlip", "KeepOriginal"));   // 1 stays selected from the pick
         Assert.Equal(P(0, 0), C(2).PointAtStart);
-        Assert.Equal(P(0, 2), C(1).PointAtStart);
+        Assert.Equal(P(10, 0), C(1).PointAtStart);
     }
 
     [Fact]
