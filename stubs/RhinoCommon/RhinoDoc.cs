@@ -37,7 +37,8 @@ namespace Rhino
         public double ModelAbsoluteTolerance { get; set; } = 0.001;
         /// <summary>Where the document is saved; empty until it is.</summary>
         public string Path { get; set; } = string.Empty;
-        public string Name => string.IsNullOrEmpty(Path) ? string.Empty : System.IO.Path.GetFileName(Path);
+        /// <summary>The file name; null until the document is saved.</summary>
+        public string Name => string.IsNullOrEmpty(Path) ? null : System.IO.Path.GetFileName(Path);
 
         /// <summary>Undo records opened and closed so far.</summary>
         public IList<string> UndoRecords { get; } = new List<string>();
