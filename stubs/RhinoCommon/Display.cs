@@ -41,7 +41,6 @@ namespace Rhino.Display
 
         public RhinoViewport ActiveViewport { get; }
         public Guid ActiveViewportID => ActiveViewport.Id;
-        public void Redraw() { }
     }
 
     public class RhinoViewport
@@ -141,7 +140,6 @@ namespace Rhino.DocObjects
         public Plane Plane { get; set; } = Plane.WorldXY;
         public double GridSpacing { get; set; } = 1.0;
         public double SnapSpacing { get; set; } = 1.0;
-        public string Name { get; set; }
 
         public ConstructionPlane Duplicate() => (ConstructionPlane)MemberwiseClone();
     }

@@ -62,7 +62,6 @@ namespace Rhino.DocObjects
         public ObjectAttributes Attributes { get; set; }
         public bool IsDeleted { get; internal set; }
         internal bool Selected { get; set; }
-        public string Name => Attributes.Name;
 
         public ObjectType ObjectType => TypeOf(Geometry);
 
@@ -121,7 +120,6 @@ namespace Rhino.DocObjects
             return text;
         }
 
-        public override string ToString() => Describe();
     }
 
     /// <summary>A text object of the document.</summary>
@@ -138,7 +136,6 @@ namespace Rhino.DocObjects
         readonly RhinoObject _object;
 
         public ObjRef(RhinoObject obj) { _object = obj; }
-        public ObjRef(RhinoDoc doc, Guid id) { _object = doc.Objects.FindId(id); }
 
         public Guid ObjectId => _object?.Id ?? Guid.Empty;
         /// <summary>Where the object was clicked; objects picked by number on the command line have none.</summary>
@@ -150,22 +147,18 @@ namespace Rhino.DocObjects
         /// <summary>The surface of a surface object or of a one-face Brep; null for a polysurface picked whole.</summary>
         public Surface Surface() => _object?.Geometry as Surface ?? (_object?.Geometry is Brep { Faces.Count: 1 } b ? b.Faces[0] : null);
         public Mesh Mesh() => _object?.Geometry as Mesh;
-        public TextEntity TextEntity() => _object?.Geometry as TextEntity;
     }
 
     public class Layer
     {
         public int Index { get; internal set; } = -1;
-        public Guid Id { get; } = Guid.NewGuid();
         public string Name { get; set; }
         public string FullPath => Name;
         public Color Color { get; set; } = Color.Black;
         public bool IsVisible { get; set; } = true;
         public bool IsLocked { get; set; }
         public bool IsDeleted { get; internal set; }
-        public double PlotWeight { get; set; }
 
-        public bool CommitChanges() => true;
     }
 
     public class Group
@@ -189,9 +182,6 @@ namespace Rhino.DocObjects
     public class DimensionStyle
     {
         public int Index { get; internal set; }
-        public Guid Id { get; } = Guid.NewGuid();
-        public string Name { get; set; } = "Default";
-        public double TextHeight { get; set; } = 2.5;
     }
 
     public class ViewInfo

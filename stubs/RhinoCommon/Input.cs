@@ -40,7 +40,6 @@ namespace Rhino.Input.Custom
 
         public CommandLineOption Option() => _result == GetResult.Option ? _option : null;
 
-        public GetResult Result() => _result;
 
         /// <summary>Records the result of a get answered without a prompt (e.g. from the pre-selection).</summary>
         protected GetResult SetResult(GetResult result) => _result = result;
@@ -126,8 +125,6 @@ namespace Rhino.Input.Custom
         public GetResult Get() => Ask();
         public double Number() => _number;
         public void SetDefaultNumber(double defaultNumber) { _default = defaultNumber; _number = defaultNumber; }
-        public void SetLowerLimit(double lowerLimit, bool strictlyGreaterThan) { _lower = lowerLimit; _strictLower = strictlyGreaterThan; }
-        public void SetUpperLimit(double upperLimit, bool strictlyLessThan) { _upper = upperLimit; _strictUpper = strictlyLessThan; }
 
         protected override string DefaultText => _default?.ToString(CultureInfo.InvariantCulture);
 

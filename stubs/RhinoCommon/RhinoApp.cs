@@ -25,10 +25,6 @@ namespace Rhino
         public static Result LastCommandResult { get; private set; }
 
         public static void WriteLine(string message) => Console.Out.WriteLine(message);
-        public static void WriteLine() => Console.Out.WriteLine();
-        public static void WriteLine(string format, params object[] args) => Console.Out.WriteLine(string.Format(format, args));
-        public static void Write(string message) => Console.Out.Write(message);
-        public static void Write(string format, params object[] args) => Console.Out.Write(string.Format(format, args));
 
         /// <summary>Runs a macro: each word that names a command runs it, and the words after it answer its prompts.</summary>
         public static bool RunScript(string script, bool echo)
@@ -58,7 +54,6 @@ namespace Rhino
             return ok;
         }
 
-        public static bool RunScript(string script, string mruDisplayString, bool echo) => RunScript(script, echo);
 
         /// <summary>Runs one command by its English name in the active document.</summary>
         public static Result RunCommand(string name, string macro = null)

@@ -76,7 +76,6 @@ namespace Rhino
         /// <summary>The live object with the given number (1 = first object added).</summary>
         public RhinoObject FindByNumber(uint number) => _objects.FirstOrDefault(o => o.RuntimeSerialNumber == number && !o.IsDeleted);
         public RhinoObject FindId(Guid id) => _objects.FirstOrDefault(o => o.Id == id && !o.IsDeleted);
-        public RhinoObject Find(Guid id) => FindId(id);
 
         public Guid Add(GeometryBase geometry, ObjectAttributes attributes = null)
         {
@@ -120,7 +119,6 @@ namespace Rhino
         }
 
         public bool Delete(RhinoObject obj, bool quiet) => obj != null && Delete(obj.Id, quiet);
-        public bool Delete(ObjRef objref, bool quiet) => objref != null && Delete(objref.ObjectId, quiet);
 
         public bool Replace(Guid objectId, GeometryBase geometry)
         {
@@ -130,8 +128,6 @@ namespace Rhino
             return true;
         }
 
-        public bool Replace(ObjRef objref, Curve curve) => Replace(objref.ObjectId, curve);
-        public bool Replace(ObjRef objref, Brep brep) => Replace(objref.ObjectId, brep);
 
         /// <summary>Moves (deleteOriginal) or copies an object by a transform; returns the resulting object's id.</summary>
         public Guid Transform(Guid objectId, Transform xform, bool deleteOriginal)
@@ -144,8 +140,6 @@ namespace Rhino
             return Add(g, obj.Attributes);
         }
 
-        public Guid Transform(ObjRef objref, Transform xform, bool deleteOriginal) => Transform(objref.ObjectId, xform, deleteOriginal);
-        public Guid Transform(RhinoObject obj, Transform xform, bool deleteOriginal) => Transform(obj.Id, xform, deleteOriginal);
 
         public bool Select(Guid objectId, bool select = true)
         {
@@ -155,7 +149,6 @@ namespace Rhino
             return true;
         }
 
-        public int Select(IEnumerable<Guid> objectIds) => objectIds.Count(id => Select(id, true));
 
         public int UnselectAll()
         {
@@ -179,7 +172,6 @@ namespace Rhino
             return true;
         }
 
-        public bool ModifyAttributes(RhinoObject obj, ObjectAttributes newAttributes, bool quiet) => obj != null && ModifyAttributes(obj.Id, newAttributes, quiet);
     }
 
     public class LayerTable : IEnumerable<Layer>
@@ -192,7 +184,6 @@ namespace Rhino
         public int Count => _layers.Count;
         public Layer this[int index] => index >= 0 && index < _layers.Count ? _layers[index] : null;
         public int CurrentLayerIndex { get; private set; }
-        public Layer CurrentLayer => this[CurrentLayerIndex];
 
         public IEnumerator<Layer> GetEnumerator() => _layers.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -248,7 +239,6 @@ namespace Rhino
             return g.Index;
         }
 
-        public int Add(IEnumerable<Guid> objectIds) => Add($"Group{_groups.Count + 1:00}", objectIds);
     }
 
     public class DimStyleTable
@@ -256,8 +246,6 @@ namespace Rhino
         readonly List<DimensionStyle> _styles = new List<DimensionStyle> { new DimensionStyle { Index = 0 } };
 
         public DimensionStyle Current => _styles[0];
-        public int Count => _styles.Count;
-        public DimensionStyle this[int index] => _styles[index];
     }
 
     public class InstanceDefinitionTable
@@ -326,7 +314,6 @@ namespace Rhino
 
         public HatchPattern FindName(string name) => _patterns.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
         public int Find(string name, bool ignoreDeleted) => FindName(name)?.Index ?? -1;
-        public int Count => _patterns.Count;
 
         public IEnumerator<HatchPattern> GetEnumerator() => _patterns.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

@@ -11,6 +11,5 @@ namespace Rhino
         public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
         public static double Clamp(double value, double min, double max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     }
 }
