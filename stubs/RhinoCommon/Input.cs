@@ -115,18 +115,17 @@ namespace Rhino.Input.Custom
         }
     }
 
-    public class GetNumber : GetBaseClass
+    /// <summary>A typed number that Enter takes from its default where one is set (GetNumber, GetInteger).</summary>
+    public abstract class GetNumberBase<T> : GetBaseClass where T : struct
     {
-        double _number = RhinoMath.UnsetValue;
-        double? _default;
-        double? _lower, _upper;
-        bool _strictLower, _strictUpper;
+        protected T _number;
+        T? _default;
 
         public GetResult Get() => Ask();
-        public double Number() => _number;
-        public void SetDefaultNumber(double defaultNumber) { _default = defaultNumber; _number = defaultNumber; }
 
-        protected override string DefaultText => _default?.ToString(CultureInfo.InvariantCulture);
+        protected void SetDefault(T value) { _default = value; _number = value; }
+
+        protected override string DefaultText => (_default as IFormattable)?.ToString(null, CultureInfo.InvariantCulture);
 
         protected override GetResult OnEnter()
         {
@@ -134,38 +133,32 @@ namespace Rhino.Input.Custom
             _number = _default.Value;
             return GetResult.Number;
         }
+    }
+
+    public class GetNumber : GetNumberBase<double>
+    {
+        public GetNumber() { _number = RhinoMath.UnsetValue; }
+
+        public double Number() => _number;
+        public void SetDefaultNumber(double defaultNumber) => SetDefault(defaultNumber);
 
         protected override GetResult? Parse(string answer)
         {
             if (!TryNumber(answer, out double v)) return null;
-            if (_lower.HasValue && (v < _lower || (_strictLower && v == _lower))) return null;
-            if (_upper.HasValue && (v > _upper || (_strictUpper && v == _upper))) return null;
             _number = v;
             return GetResult.Number;
         }
     }
 
-    public class GetInteger : GetBaseClass
+    public class GetInteger : GetNumberBase<int>
     {
-        int _number;
-        int? _default;
         int? _lower, _upper;
         bool _strictLower, _strictUpper;
 
-        public GetResult Get() => Ask();
         public int Number() => _number;
-        public void SetDefaultInteger(int defaultValue) { _default = defaultValue; _number = defaultValue; }
+        public void SetDefaultInteger(int defaultValue) => SetDefault(defaultValue);
         public void SetLowerLimit(int lowerLimit, bool strictlyGreaterThan) { _lower = lowerLimit; _strictLower = strictlyGreaterThan; }
         public void SetUpperLimit(int upperLimit, bool strictlyLessThan) { _upper = upperLimit; _strictUpper = strictlyLessThan; }
-
-        protected override string DefaultText => _default?.ToString(CultureInfo.InvariantCulture);
-
-        protected override GetResult OnEnter()
-        {
-            if (_default == null) return base.OnEnter();
-            _number = _default.Value;
-            return GetResult.Number;
-        }
 
         protected override GetResult? Parse(string answer)
         {
