@@ -11,8 +11,6 @@ public class AdvancedTests : HostTest
     static Curve Rect() => new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d(100, 50, 0)).ToPolyline().ToPolylineCurve();
     string Add(GeometryBase g, ObjectAttributes a = null) => Doc.Objects.FindId(Doc.Objects.Add(g, a)).RuntimeSerialNumber.ToString();
     string Line(double x0, double x1, double y = 0) => Add(new LineCurve(new Point3d(x0, y, 0), new Point3d(x1, y, 0)));
-    RhinoObject[] On(string layer) => Doc.Objects.FindByLayer(layer) ?? new RhinoObject[0];
-    string[] Texts(string layer) => On(layer).Select(o => (o.Geometry as AnnotationBase)?.PlainText).Where(t => t != null).ToArray();
 
     [Fact]
     public void QMeasureDistanceLabelsTheTotal()

@@ -6,9 +6,6 @@ namespace RhinoTool.Tests;
 
 public class AnnotationTests : HostTest
 {
-    static Point3d P(double x, double y) => new Point3d(x, y, 0);
-    Rhino.DocObjects.RhinoObject[] On(string layer) => Doc.Objects.FindByLayer(layer) ?? new Rhino.DocObjects.RhinoObject[0];
-    string[] Texts(string layer) => On(layer).Select(o => (o.Geometry as AnnotationBase)?.PlainText).Where(t => t != null).ToArray();
     void LineAndCircle() { Doc.Objects.AddLine(P(0, 0), P(100, 50)); Doc.Objects.AddCircle(new Circle(P(200, 0), 10)); }
 
     [Fact]

@@ -7,7 +7,6 @@ namespace RhinoTool.Tests;
 
 public class ArrayPatternTests : HostTest
 {
-    RhinoObject O(uint n) => Doc.Objects.FindByNumber(n);
     void Box(uint n, double x0, double y0, double x1, double y1)
     {
         var b = O(n).Geometry.GetBoundingBox(true);

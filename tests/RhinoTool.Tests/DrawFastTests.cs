@@ -8,8 +8,6 @@ namespace RhinoTool.Tests;
 
 public class DrawFastTests : HostTest
 {
-    RhinoObject O(uint n) => Doc.Objects.FindByNumber(n);
-    Curve C(uint n) => (Curve)O(n).Geometry;
     string Lay(uint n) => Doc.Layers[O(n).Attributes.LayerIndex].Name;
     void Box(uint n, double x0, double y0, double x1, double y1)
     {

@@ -1,6 +1,8 @@
 using System.Reflection;
 using Rhino;
 using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Geometry;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,6 +29,13 @@ public abstract class HostTest : IDisposable
     }
 
     protected RhinoDoc Doc { get; }
+
+    protected static Point3d P(double x, double y) => new Point3d(x, y, 0);
+    /// <summary>Object number n of the document, and its curve.</summary>
+    protected RhinoObject O(uint n) => Doc.Objects.FindByNumber(n);
+    protected Curve C(uint n) => (Curve)O(n).Geometry;
+    protected RhinoObject[] On(string layer) => Doc.Objects.FindByLayer(layer) ?? new RhinoObject[0];
+    protected string[] Texts(string layer) => On(layer).Select(o => (o.Geometry as AnnotationBase)?.PlainText).Where(t => t != null).ToArray();
 
     /// <summary>What the command line has printed so far.</summary>
     protected string Output => _out.ToString();

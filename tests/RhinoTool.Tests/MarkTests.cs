@@ -6,9 +6,6 @@ namespace RhinoTool.Tests;
 
 public class MarkTests : HostTest
 {
-    static Point3d P(double x, double y) => new Point3d(x, y, 0);
-    Rhino.DocObjects.RhinoObject[] On(string layer) => Doc.Objects.FindByLayer(layer) ?? new Rhino.DocObjects.RhinoObject[0];
-    string[] Texts(string layer) => On(layer).Select(o => (o.Geometry as TextEntity)?.PlainText).Where(t => t != null).ToArray();
     Curve[] Curves(string layer) => On(layer).Select(o => o.Geometry as Curve).Where(c => c != null).ToArray();
 
     [Fact]

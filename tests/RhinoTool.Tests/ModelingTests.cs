@@ -10,7 +10,6 @@ public class ModelingTests : HostTest
     static Curve Rect() => new Rectangle3d(Plane.WorldXY, Point3d.Origin, new Point3d(100, 50, 0)).ToPolyline().ToPolylineCurve();
     string Add(GeometryBase g) => Doc.Objects.FindId(Doc.Objects.Add(g)).RuntimeSerialNumber.ToString();
     string Box() => Add(Extrusion.Create(Rect(), 10, true).ToBrep());
-    RhinoObject[] On(string layer) => Doc.Objects.FindByLayer(layer) ?? new RhinoObject[0];
 
     [Fact]
     public void ExtrudePanelMakesSolidsOfClosedCurves()

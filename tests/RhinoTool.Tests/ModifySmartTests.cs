@@ -8,10 +8,7 @@ namespace RhinoTool.Tests;
 /// <summary>The Modify Smart tab's commands, run from the command line.</summary>
 public class ModifySmartTests : HostTest
 {
-    static Point3d P(double x, double y) => new Point3d(x, y, 0);
     void Rect(double x0, double y0, double x1, double y1) => Doc.Objects.AddPolyline(new[] { P(x0, y0), P(x1, y0), P(x1, y1), P(x0, y1), P(x0, y0) });
-    RhinoObject O(uint n) => Doc.Objects.FindByNumber(n);
-    Curve C(uint n) => (Curve)O(n).Geometry;
     string Layer(uint n) => Doc.Layers[O(n).Attributes.LayerIndex].Name;
 
     void Box(uint n, double x0, double y0, double x1, double y1)
