@@ -17,9 +17,6 @@ public class BOMExportTests : HostTest
 
     string Read(string pattern) => File.ReadAllText(Directory.GetFiles(_dir, pattern).Single());
 
-    static PolylineCurve Rect(double w, double h) =>
-        new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(w, 0, 0), new Point3d(w, h, 0), new Point3d(0, h, 0), new Point3d(0, 0, 0) });
-
     void Text(string s) => Doc.Objects.AddText(new TextEntity { PlainText = s, Plane = Plane.WorldXY });
 
     [Fact]

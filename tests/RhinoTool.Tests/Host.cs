@@ -31,6 +31,8 @@ public abstract class HostTest : IDisposable
     protected RhinoDoc Doc { get; }
 
     protected static Point3d P(double x, double y) => new Point3d(x, y, 0);
+    /// <summary>A closed w × h rectangle from the origin.</summary>
+    protected static PolylineCurve Rect(double w, double h) => new PolylineCurve(new[] { P(0, 0), P(w, 0), P(w, h), P(0, h), P(0, 0) });
     /// <summary>Object number n of the document, and its curve.</summary>
     protected RhinoObject O(uint n) => Doc.Objects.FindByNumber(n);
     protected Curve C(uint n) => (Curve)O(n).Geometry;

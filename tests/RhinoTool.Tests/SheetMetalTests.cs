@@ -10,9 +10,6 @@ public class SheetMetalTests : HostTest
     /// <summary>Every object of the document as the host's List prints it, one a line.</summary>
     string List => string.Join("\n", Doc.Objects.Select(o => o.Describe()));
 
-    static PolylineCurve Rect(double w, double h) =>
-        new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(w, 0, 0), new Point3d(w, h, 0), new Point3d(0, h, 0), new Point3d(0, 0, 0) });
-
     [Fact]
     public void FPanelReportsABrepTheKernelCannotUnroll()
     {
