@@ -62,12 +62,14 @@ namespace Rhino.DocObjects
         public ObjectAttributes Attributes { get; set; }
         public bool IsDeleted { get; internal set; }
         internal bool Selected { get; set; }
+        /// <summary>Selected by a pick at a command's prompt, so unselected when the command ends.</summary>
+        internal bool PostPicked { get; set; }
 
         public ObjectType ObjectType => TypeOf(Geometry);
 
         public bool IsValid => Geometry != null && Geometry.IsValid;
 
-        public bool Select(bool on) { Selected = on && !IsDeleted; return true; }
+        public bool Select(bool on) { Selected = on && !IsDeleted; PostPicked = false; return true; }
 
         /// <summary>Saves the attributes that were changed on this object.</summary>
         public bool CommitChanges() => !IsDeleted;
@@ -83,6 +85,7 @@ namespace Rhino.DocObjects
             Hatch => ObjectType.Hatch,
             AnnotationBase => ObjectType.Annotation,
             Rhino.Geometry.Point => ObjectType.Point,
+            InstanceReferenceGeometry => ObjectType.InstanceReference,
             _ => ObjectType.None
         };
 

@@ -260,7 +260,7 @@ namespace Rhino.Input.Custom
                 picked.Add(o);
             }
             if (picked.Count < _min || (_max > 0 && picked.Count > _max)) return null;
-            foreach (var o in picked) o.Select(true);
+            foreach (var o in picked.Where(o => !o.Selected)) o.Selected = o.PostPicked = true;
             _objects = picked.Select(o => new ObjRef(o)).ToArray();
             return GetResult.Object;
         }

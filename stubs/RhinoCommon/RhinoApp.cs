@@ -15,6 +15,11 @@ namespace Rhino
             ["Insert"] = EchoMacro,
             ["RunPythonScript"] = EchoMacro,
             ["Zebra"] = EchoMacro,
+            ["SelAll"] = _ => SelectAll(true),
+            ["SelNone"] = _ => SelectAll(false),
+            ["ZoomExtents"] = _ => { RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport.ZoomExtents(); return Result.Success; },
+            ["Layer"] = RunLayer,
+            ["Properties"] = RunProperties,
         };
 
         /// <summary>Where a prompt's answer comes from once the running macro has no words left:
@@ -62,7 +67,10 @@ namespace Rhino
             var cmd = Command.Find(name);
             if (cmd == null) return Result.UnknownCommand;
             var doc = RhinoDoc.ActiveDoc;
-            return LastCommandResult = cmd.Run(doc, RunMode.Interactive);
+            LastCommandResult = cmd.Run(doc, RunMode.Interactive);
+            // As in Rhino, objects picked at the command's prompts are unselected when it ends.
+            foreach (var o in doc.Objects.Where(o => o.PostPicked)) o.Select(false);
+            return LastCommandResult;
         }
 
         /// <summary>The next answer to a prompt: the running macro's next word, else a line of input;
@@ -116,6 +124,45 @@ namespace Rhino
             var doc = RhinoDoc.ActiveDoc;
             var lines = doc.Objects.GetSelectedObjects(false, false).Select(o => o.Describe());
             File.WriteAllLines(path, lines);
+            return Result.Success;
+        }
+
+        static Result SelectAll(bool on)
+        {
+            foreach (var o in RhinoDoc.ActiveDoc.Objects) o.Select(on);
+            return Result.Success;
+        }
+
+        static bool IsEnter(string answer) => string.IsNullOrEmpty(answer) || answer.Equals("_Enter", StringComparison.OrdinalIgnoreCase);
+
+        // Rhino's -Layer, done plainly: On turns on the named layer, or every layer for *; Enter ends.
+        static Result RunLayer(string macro)
+        {
+            for (string a; !IsEnter(a = ReadAnswer("Layer option ( On )"));)
+            {
+                if (!a.TrimStart('_').Equals("On", StringComparison.OrdinalIgnoreCase)) continue;
+                string name = ReadAnswer("Tên layer cần bật");
+                foreach (var l in RhinoDoc.ActiveDoc.Layers.Where(l => name == "*" || string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    l.IsVisible = true;
+            }
+            return Result.Success;
+        }
+
+        // Rhino's -Properties, done plainly: Layer NAME moves the selected objects to that layer;
+        // an Enter leaves the object properties, a second one the command.
+        static Result RunProperties(string macro)
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            for (int enters = 0; enters < 2;)
+            {
+                string a = ReadAnswer("Property to change ( Layer )");
+                if (a == null) break;
+                if (IsEnter(a)) { enters++; continue; }
+                if (!a.TrimStart('_').Equals("Layer", StringComparison.OrdinalIgnoreCase)) continue;
+                int index = doc.Layers.FindByFullPath(ReadAnswer("Tên layer"), -1);
+                if (index < 0) continue;
+                foreach (var o in doc.Objects.GetSelectedObjects(false, false)) o.Attributes.LayerIndex = index;
+            }
             return Result.Success;
         }
     }

@@ -145,7 +145,7 @@ namespace Rhino
         {
             var obj = FindId(objectId);
             if (obj == null) return false;
-            obj.Selected = select;
+            obj.Select(select);
             return true;
         }
 

@@ -161,6 +161,7 @@ public class AnnotationTests : HostTest
         Doc.Objects.AddLine(P(0, 0), P(100, 50));
         Run("QDimAll", "1 2");
         Assert.Equal(new[] { "100", "50", "100" }, Texts("DIMENSIONS"));
+        foreach (var o in Doc.Objects) o.Select(true);
         Assert.Equal(Result.Success, Run("QLength"));
         Assert.Contains("QLength: 1 curves  Tổng = 111.80 mm", Output);
     }

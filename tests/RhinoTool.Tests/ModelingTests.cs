@@ -102,10 +102,10 @@ public class ModelingTests : HostTest
         string a = Box(), b = Box();
         Assert.Equal(Result.Failure, Run("SolidBoolean", "Union", $"{a} {b}"));
         Assert.Contains("SolidBoolean: Không thực hiện được.", Output);
-        Doc.Objects.UnselectAll();
         Assert.Equal(Result.Failure, Run("SolidBoolean", "Difference", a, b));
         Assert.Contains("Difference thất bại.", Output);
         Assert.Equal(2, Doc.Objects.Count);
+        foreach (var o in Doc.Objects) o.Select(true);
         Assert.Equal(Result.Failure, Run("SolidBoolean", "Intersection"));
         Doc.Objects.UnselectAll();
         Assert.Equal(Result.Cancel, Run("SolidBoolean", "Intersection", a));

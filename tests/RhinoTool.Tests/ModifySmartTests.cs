@@ -116,7 +116,7 @@ public class ModifySmartTests : HostTest
         Assert.Equal(Result.Success, Run("SFlip", "1", "FlipX"));
         // FlipX flips horizontally (about the Y axis) through the box centre.
         Assert.Equal(P(10, 0), C(1).PointAtStart);
-        Assert.Equal(Result.Success, Run("SFlip", "KeepOriginal"));   // 1 stays selected from the pick
+        Assert.Equal(Result.Success, Run("SFlip", "1", "KeepOriginal"));
         Assert.Equal(P(0, 0), C(2).PointAtStart);
         Assert.Equal(P(10, 0), C(1).PointAtStart);
     }
@@ -224,7 +224,7 @@ public class ModifySmartTests : HostTest
         Rect(0, 20, 2, 22);
         // No option: SScale keeps factor 1 and SDistribute goes along Y; Enter keeps the size.
         Assert.Equal(Result.Success, Run("SScaleToFit", "1", "", ""));
-        Assert.Equal(Result.Success, Run("SScale", "Escape"));   // 1 stays selected from the pick
+        Assert.Equal(Result.Success, Run("SScale", "1", "Escape"));
         Box(1, 0, 0, 10, 20);
         Assert.Contains("SScale: x1.0000", Output);
         Assert.Contains("scale=1.0000", Output);

@@ -16,7 +16,7 @@ public class UtilityTests : HostTest
 
     RhinoObject Obj(uint n) => Doc.Objects.FindByNumber(n);
 
-    int Idef(string name) => Doc.InstanceDefinitions.Add(name, "", Point3d.Origin, new GeometryBase[0], new ObjectAttributes[0]);
+    int Idef(string name) => Doc.InstanceDefinitions.Add(name, "", Point3d.Origin, new GeometryBase[] { new Rhino.Geometry.Point(Point3d.Origin) }, new ObjectAttributes[0]);
 
     [Fact]
     public void SelLayerSelectsOnlyTheChosenLayersObjects()
@@ -88,6 +88,23 @@ public class UtilityTests : HostTest
     }
 
     [Fact]
+    public void MacroRunsBuiltInMacrosThroughRhinosOwnCommands()
+    {
+        int outline = Doc.Layers.Add("OUTLINE", Color.White);
+        Line(0, 0, 10, 5);
+        Assert.Equal(Result.Success, Run("MacroRun", "1"));
+        Assert.Equal(outline, Obj(1).Attributes.LayerIndex);
+        Assert.Equal(Result.Success, Run("MacroRun", "4"));
+        Assert.Empty(Selected);
+        Assert.Equal(Result.Success, Run("MacroRun", "2"));
+        Assert.Equal(new Point3d(10, 5, 0), Doc.Views.ActiveView.ActiveViewport.ZoomBox.Max);
+        Assert.Equal(Result.Success, Run("LIso", "1"));
+        Assert.Equal(Result.Success, Run("MacroRun", "3"));
+        Assert.All(Doc.Layers, l => Assert.True(l.IsVisible));
+        Assert.DoesNotContain("Unknown command", Output);
+    }
+
+    [Fact]
     public void ClashCheckMarksCrossingsAndCountsOverlaps()
     {
         Line(0, 0, 10, 0); Line(5, -5, 5, 5); Line(8, 0, 20, 0);
@@ -122,6 +139,10 @@ public class UtilityTests : HostTest
         Assert.Equal(Result.Success, Run("GroupFast", "Group", "1 2", "G1"));
         Assert.Equal(1, Doc.Groups.Count);
         Assert.All(Doc.Objects, o => Assert.Equal(1, o.Attributes.GroupCount));
+        Assert.Empty(Selected);   // the objects picked at the prompt are unselected when it ends
+        foreach (var o in Doc.Objects) o.Select(true);
+        Assert.Equal(Result.Success, Run("GroupFast", "Group", "G2"));
+        Assert.Equal(new uint[] { 1, 2 }, Selected);   // a pre-selection stays
         Assert.Equal(Result.Success, Run("GroupFast", "Ungroup"));
         Assert.All(Doc.Objects, o => Assert.Equal(0, o.Attributes.GroupCount));
         Assert.Contains("Ungroup 2 objects", Output);
@@ -135,10 +156,14 @@ public class UtilityTests : HostTest
         var d = Doc.InstanceDefinitions.Find("B1");
         Assert.Equal(2, d.ObjectCount);
         var r = Assert.IsType<InstanceReferenceGeometry>(Assert.Single(Doc.Objects).Geometry);
-        Assert.Equal(new Point3d(5, 5, 0), r.GetBoundingBox(true).Min);
+        var bb = r.GetBoundingBox(true);   // the picked objects stay where they were
+        Assert.Equal((P(0, 0), P(2, 0)), (bb.Min, bb.Max));
         Line(0, 0, 3, 0);
         Assert.Equal(Result.Failure, Run("BlockFast", "4", "B1", "0,0"));
         Assert.NotNull(Obj(4));
+        Assert.Equal(Result.Success, Run("CountObj"));
+        Assert.Matches(@"InstanceReference\s+:\s+1", Output);
+        Assert.Equal(Result.Success, Run("SelColor", "3"));
     }
 
     [Fact]

@@ -143,7 +143,18 @@ namespace Rhino.Geometry
 
         public override GeometryBase Duplicate() => new InstanceReferenceGeometry(ParentIdefId, Xform);
         public override bool Transform(Transform xform) { Xform = xform * Xform; return true; }
-        /// <summary>The definition's geometry is not reachable from here; the insertion point stands for it.</summary>
-        public override BoundingBox GetBoundingBox(bool accurate) { var p = Xform.Apply(Point3d.Origin); return new BoundingBox(p, p); }
+        /// <summary>The box of the definition's geometry, placed by the instance's transform.</summary>
+        public override BoundingBox GetBoundingBox(bool accurate)
+        {
+            var defs = RhinoDoc.ActiveDoc.InstanceDefinitions;
+            var idef = Enumerable.Range(0, defs.Count).Select(i => defs[i]).FirstOrDefault(d => d.Id == ParentIdefId);
+            var box = BoundingBox.Empty;
+            foreach (var g in idef?.GeometryList ?? new List<GeometryBase>())
+            {
+                var placed = g.Duplicate();
+                if (placed.Transform(Xform)) box.Union(placed.GetBoundingBox(accurate));
+            }
+            return box;
+        }
     }
 }
