@@ -426,7 +426,7 @@ namespace RhinoTool.Commands
                 totalArea += pw * ph;
 
                 // Check if fits in current row
-                if (curX + pw + margin > sheetOrigin.X + sheetOffsetX + sheetW - margin)
+                if (curX + pw > sheetOrigin.X + sheetOffsetX + sheetW - margin)
                 {
                     // New row
                     curX = sheetOrigin.X + sheetOffsetX + margin;
@@ -435,7 +435,7 @@ namespace RhinoTool.Commands
                 }
 
                 // Check if fits in current sheet
-                if (curY + ph + margin > sheetOrigin.Y + sheetH - margin)
+                if (curY + ph > sheetOrigin.Y + sheetH - margin)
                 {
                     // New sheet
                     currentSheet++;

@@ -257,8 +257,8 @@ namespace RhinoTool.Commands
     {
         public override string EnglishName => "QLineWeight";
         private static readonly (string, int)[] Presets = {
-            ("Thin 0.13mm", 1), ("Default 0.25mm", 3), ("Medium 0.35mm", 4),
-            ("Thick 0.50mm", 6), ("Bold 0.70mm", 8), ("Extra 1.00mm", 10)
+            ("Thin 0.13mm", 13), ("Default 0.25mm", 25), ("Medium 0.35mm", 35),
+            ("Thick 0.50mm", 50), ("Bold 0.70mm", 70), ("Extra 1.00mm", 100)
         };
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
@@ -284,8 +284,8 @@ namespace RhinoTool.Commands
             foreach (var objRef in go.Objects())
             {
                 var obj = objRef.Object();
-                // Preset values are in tenths of a millimetre, so 3 becomes a plot weight of 0.3.
-                obj.Attributes.PlotWeight = mm100 * 0.1;
+                // Preset values are in hundredths of a millimetre, so 25 becomes a plot weight of 0.25.
+                obj.Attributes.PlotWeight = mm100 * 0.01;
                 obj.CommitChanges();
             }
             doc.Views.Redraw();

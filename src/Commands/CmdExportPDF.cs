@@ -18,8 +18,7 @@ namespace RhinoTool.Commands
         public override string EnglishName => "ExportPDF";
 
         /// <summary>
-        /// Paper size and colour only go into the file name and message; the print script gets the
-        /// colour mode alone.
+        /// Paper size, colour mode and the file name all go to the print script and the message.
         /// </summary>
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
@@ -63,7 +62,7 @@ namespace RhinoTool.Commands
             string colorMode = blackWhite ? "BlackAndWhite" : "Color";
 
             // Xuất PDF trực tiếp qua _Print command (Rhino in PDF mode)
-            RhinoApp.RunScript($"_-Print Printer=\"RhinoPDF\" _ColorMode={colorMode} _Enter", false);
+            RhinoApp.RunScript($"_-Print Printer=\"RhinoPDF\" _PaperSize={paperSize} _ColorMode={colorMode} _Filename=\"{outputFile}\" _Enter", false);
 
             RhinoApp.WriteLine($"ExportPDF: [{paperSize}] [{colorSuffix}] → {Path.GetFileName(outputFile)}");
             return Result.Success;

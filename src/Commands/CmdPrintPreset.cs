@@ -60,12 +60,12 @@ namespace RhinoTool.Commands
                 : Path.GetDirectoryName(doc.Path)!;
             string baseN = Path.GetFileNameWithoutExtension(doc.Name ?? "Drawing");
             // The name ends in a yyyyMMdd_HHmm stamp, so runs in different minutes get different
-            // names. fn is only shown in the message and is not passed to the print script.
+            // names.
             string fn   = Path.Combine(dir,
                 $"{baseN}_{suffix}_1-{scale}_{(color=="Color"?"CLR":"BW")}_{DateTime.Now:yyyyMMdd_HHmm}.pdf");
 
             RhinoApp.RunScript(
-                $"_-Print Printer=\"RhinoPDF\" _ColorMode={color} _Enter", false);
+                $"_-Print Printer=\"RhinoPDF\" _PaperSize={suffix} _Scale=1:{scale} _ColorMode={color} _Filename=\"{fn}\" _Enter", false);
 
             RhinoApp.WriteLine($"PrintPreset: [{label}] → {Path.GetFileName(fn)}");
             return Result.Success;

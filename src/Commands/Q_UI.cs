@@ -88,18 +88,17 @@ namespace RhinoTool.Commands
 
             // --- 4. Ghi kích thước bao ---
             var bbox = BoundingBox.Empty;
+            var size = BoundingBox.Empty; // theo trục X, Y của projPlane
             foreach (var edge in brep.Edges)
             {
                 var crv = Curve.ProjectToPlane(edge.EdgeCurve, projPlane);
-                if (crv != null) bbox.Union(crv.GetBoundingBox(true));
+                if (crv != null) { bbox.Union(crv.GetBoundingBox(true)); size.Union(crv.GetBoundingBox(projPlane)); }
             }
             if (bbox.IsValid)
             {
-                // Width and height are read from world X and Y of the box, so they match the panel
-                // size only on WorldXY; on XZ, YZ or a tilted CPlane the Y extent may be zero or
-                // not the true height.
-                double w = bbox.Diagonal.X;
-                double h = bbox.Diagonal.Y;
+                // Width and height are measured along the projection plane's own X and Y axes.
+                double w = size.Diagonal.X;
+                double h = size.Diagonal.Y;
                 var txt = DimHelper.MakeText($"Profile: {w:F1}×{h:F1}",
                     new Point3d(bbox.Min.X, bbox.Min.Y - 12, 0), 4, TextJustification.BottomLeft);
                 doc.Objects.AddText(txt, dimAttr);

@@ -11,7 +11,7 @@ namespace Rhino
         static readonly Dictionary<string, Func<string, Result>> s_builtIns = new Dictionary<string, Func<string, Result>>(StringComparer.OrdinalIgnoreCase)
         {
             ["Export"] = RunExport,
-            ["Print"] = EchoMacro,
+            ["Print"] = RunPrint,
             ["Insert"] = EchoMacro,
             ["RunPythonScript"] = EchoMacro,
             ["Zebra"] = EchoMacro,
@@ -124,6 +124,20 @@ namespace Rhino
             var doc = RhinoDoc.ActiveDoc;
             var lines = doc.Objects.GetSelectedObjects(false, false).Select(o => o.Describe());
             File.WriteAllLines(path, lines);
+            return Result.Success;
+        }
+
+        // Rhino's -Print, done plainly: its Name=value settings up to Enter; the objects of the
+        // document, one line each as List prints them, go to the file that Filename= names.
+        static Result RunPrint(string macro)
+        {
+            string path = null;
+            for (string a; !IsEnter(a = ReadAnswer("Print setting"));)
+                if (a.TrimStart('_').StartsWith("Filename=", StringComparison.OrdinalIgnoreCase)) path = a.Substring(a.IndexOf('=') + 1);
+            WriteLine(macro.Trim());
+            if (string.IsNullOrEmpty(path)) return Result.Success;
+            try { File.WriteAllLines(path, RhinoDoc.ActiveDoc.Objects.Select(o => o.Describe())); }
+            catch (IOException e) { WriteLine(e.Message); return Result.Failure; }
             return Result.Success;
         }
 

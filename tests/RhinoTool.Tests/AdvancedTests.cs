@@ -77,6 +77,8 @@ public class AdvancedTests : HostTest
         Assert.Contains("PanelProfile: 8 curves projected.", Output);
         Assert.All(On("OUTLINE"), o => Assert.Equal(0, o.Geometry.GetBoundingBox(true).Max.Z, 6));
         Assert.Equal(new[] { "Profile: 100.0×50.0" }, Texts("ANNOTATION"));
+        Assert.Equal(Result.Success, Run("PanelProfile", "1", "Right_WorldYZ"));   // along the plane's own axes
+        Assert.Equal("Profile: 50.0×10.0", Texts("ANNOTATION")[1]);
     }
 
     [Fact]

@@ -48,9 +48,11 @@ public class BOMExportTests : HostTest
     [Fact]
     public void ExportPDFPrintsInTheChosenColourMode()
     {
+        Text("A");
         Assert.Equal(Result.Success, Run("ExportPDF", "A4", "BlackWhite"));
-        Assert.Contains("_-Print Printer=\"RhinoPDF\" _ColorMode=BlackAndWhite _Enter", Output);
+        Assert.Contains("_-Print Printer=\"RhinoPDF\" _PaperSize=A4 _ColorMode=BlackAndWhite _Filename=", Output);
         Assert.Contains("ExportPDF: [A4] [BW] → part_A4_BW_", Output);
+        Assert.Contains("text=\"A\"", Read("part_A4_BW_*.pdf"));   // the file the message names
     }
 
     [Fact]
@@ -80,11 +82,13 @@ public class BOMExportTests : HostTest
     {
         Doc.Objects.AddCurve(Rect(500, 400));
         Doc.Objects.AddCurve(Rect(800, 600));
-        Assert.Equal(Result.Success, Run("SheetNest", "6", "1 2", "10", "15", "0,0"));
+        Doc.Objects.AddCurve(Rect(460, 300));   // 525 + 460 = 985 = 1000 - 15: fits beside the 500
+        Assert.Equal(Result.Success, Run("SheetNest", "6", "1 2 3", "10", "15", "0,0"));
         Assert.Contains("layer=SHEET_BOUNDARY name= start=(0,0,0) end=(0,0,0) length=6000 closed", List);
         Assert.Contains("layer=NESTED_PROFILES name= start=(15,15,0) end=(15,15,0) length=2800", List);
         Assert.Contains("layer=NESTED_PROFILES name= start=(15,625,0) end=(15,625,0) length=1800", List);
-        Assert.Contains("Utilization:   34.0%", Output);
+        Assert.Contains("layer=NESTED_PROFILES name= start=(525,625,0) end=(525,625,0) length=1520", List);
+        Assert.Contains("Utilization:   40.9%", Output);
     }
 
     [Fact]
@@ -109,8 +113,10 @@ public class BOMExportTests : HostTest
     [Fact]
     public void PrintPresetPrintsThePickedPreset()
     {
+        Text("A");
         Assert.Equal(Result.Success, Run("PrintPreset", "2"));
-        Assert.Contains("_ColorMode=BlackAndWhite _Enter", Output);
+        Assert.Contains("_PaperSize=A4 _Scale=1:50 _ColorMode=BlackAndWhite _Filename=", Output);
+        Assert.Contains("text=\"A\"", Read("part_A4_1-50_BW_*.pdf"));
         Assert.Contains("PrintPreset: [A4  1:50  BW] → part_A4_1-50_BW_", Output);
     }
 
@@ -183,7 +189,7 @@ public class BOMExportTests : HostTest
         Assert.Equal(Result.Cancel, Run("Make2DFast", "Escape"));
         Assert.DoesNotContain("_-Print", Output);
         Assert.Equal(Result.Success, Run("ExportPDF", "Escape", "Escape"));
-        Assert.Contains("_ColorMode=Color _Enter", Output);
+        Assert.Contains("_PaperSize=A3 _ColorMode=Color", Output);
         Assert.Contains("ExportPDF: [A3] [CLR]", Output);
         Assert.Equal(Result.Success, Run("TitleBlock", "A4_Portrait", "0,0", "Escape", "Escape", "Escape", "Escape", "Escape", "Escape", "Escape", "Escape"));
         Assert.Contains("1 PolylineCurve layer=TITLE_BLOCK name= start=(-130,-40,0)", List);

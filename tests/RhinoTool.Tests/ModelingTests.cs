@@ -27,12 +27,14 @@ public class ModelingTests : HostTest
         string r = Add(Rect()), l = Add(new LineCurve(Point3d.Origin, new Point3d(9, 0, 0)));
         Run("ExtrudePanel", $"{r} {l}", "0", "2.5", "NegZ");
         var bb = On("OUTLINE").Single().Geometry.GetBoundingBox(true);
-        Assert.Equal(-2.5, bb.Min.Z, 6);
-        Assert.Equal(0, bb.Max.Z, 6);
+        Assert.True(bb.Min.DistanceTo(new Point3d(0, 0, -2.5)) < 1e-9 && bb.Max.DistanceTo(new Point3d(100, 50, 0)) < 1e-9, $"{bb.Min} {bb.Max}");   // under its outline
         Doc.Objects.UnselectAll();
         Run("ExtrudePanel", r, "0", "Escape", "Custom", "0,0", "Escape");
         Assert.Contains("1 solids  t=1.5mm", Output);
         Assert.Equal(1.5, On("OUTLINE")[1].Geometry.GetBoundingBox(true).Max.Z, 6);
+        Run("ExtrudePanel", r, "0", "6", "Custom", "0,0", "1,0");   // turned to +X at its outline
+        bb = On("OUTLINE")[2].Geometry.GetBoundingBox(true);
+        Assert.True(bb.Min.DistanceTo(new Point3d(50, 0, -50)) < 1e-9 && bb.Max.DistanceTo(new Point3d(56, 50, 50)) < 1e-9, $"{bb.Min} {bb.Max}");
     }
 
     [Fact]

@@ -98,7 +98,7 @@ public class UtilityTests : HostTest
         Assert.Empty(Selected);
         Assert.Equal(Result.Success, Run("MacroRun", "2"));
         Assert.Equal(new Point3d(10, 5, 0), Doc.Views.ActiveView.ActiveViewport.ZoomBox.Max);
-        Assert.Equal(Result.Success, Run("LIso", "1"));
+        Doc.Layers[0].IsVisible = false;
         Assert.Equal(Result.Success, Run("MacroRun", "3"));
         Assert.All(Doc.Layers, l => Assert.True(l.IsVisible));
         Assert.DoesNotContain("Unknown command", Output);

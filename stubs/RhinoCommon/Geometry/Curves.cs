@@ -19,6 +19,13 @@ namespace Rhino.Geometry
         public abstract bool Transform(Transform xform);
         public abstract BoundingBox GetBoundingBox(bool accurate);
 
+        /// <summary>The box in the plane's own coordinates: along its X, Y and Z axes.</summary>
+        public BoundingBox GetBoundingBox(Plane plane)
+        {
+            var g = Duplicate();
+            return g.Transform(Rhino.Geometry.Transform.WorldToPlane(plane)) ? g.GetBoundingBox(true) : BoundingBox.Empty;
+        }
+
         public bool Rotate(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter) =>
             Transform(Rhino.Geometry.Transform.Rotation(angleRadians, rotationAxis, rotationCenter));
     }

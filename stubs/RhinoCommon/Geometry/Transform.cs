@@ -75,6 +75,13 @@ namespace Rhino.Geometry
 
         public static Transform Mirror(Plane mirrorPlane) => Mirror(mirrorPlane.Origin, mirrorPlane.ZAxis);
 
+        /// <summary>World coordinates to the plane's own coordinates.</summary>
+        internal static Transform WorldToPlane(Plane p)
+        {
+            Vector3d x = p.XAxis, y = p.YAxis, z = p.ZAxis, o = p.Origin - Point3d.Origin;
+            return new Transform { _m = new[] { x.X, x.Y, x.Z, -(x * o), y.X, y.Y, y.Z, -(y * o), z.X, z.Y, z.Z, -(z * o), 0, 0, 0, 1 } };
+        }
+
         static Transform AboutPoint(Transform linear, Point3d p) =>
             Translation(p - Point3d.Origin) * linear * Translation(Point3d.Origin - p);
 
