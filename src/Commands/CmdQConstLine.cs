@@ -32,16 +32,13 @@ namespace RhinoTool.Commands
                 gp.AddOption("Horizontal");
                 int overtical = gp.AddOption("Vertical");
                 int oangle = gp.AddOption("Angle");
-                gp.Get();
-
-                // Enter or cancel ends the loop; lines already added are kept.
-                if (gp.CommandResult() == Result.Nothing || gp.CommandResult() != Result.Success) break;
 
                 // Rotation resets each pass, so Vertical or Angle apply only to the line being
-                // placed.
+                // placed; an option picked gives no point, and the point is asked for again.
                 double rotation = 0;
-                if (gp.Option() != null)
+                while (gp.Get() == GetResult.Option)
                 {
+                    rotation = 0;
                     if (gp.Option().Index == overtical)  rotation = 90;
                     else if (gp.Option().Index == oangle)
                     {
@@ -54,6 +51,9 @@ namespace RhinoTool.Commands
                         if (gn.CommandResult() == Result.Success) rotation = gn.Number();
                     }
                 }
+
+                // Enter or cancel ends the loop; lines already added are kept.
+                if (gp.CommandResult() == Result.Nothing || gp.CommandResult() != Result.Success) break;
 
                 // 1e6 sets the line's extent, standing in for an unbounded line, which the
                 // document cannot store.

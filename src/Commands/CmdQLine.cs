@@ -40,19 +40,17 @@ namespace RhinoTool.Commands
                 int orthoIdx = gp2.AddOption("Ortho");
                 int angle45 = gp2.AddOption("45deg");
 
-                gp2.Get();
+                // Picking an option returns no point: it sets how the point then picked is snapped,
+                // and the point is asked for again.
+                int snap = 0;
+                while (gp2.Get() == GetResult.Option) snap = gp2.Option().Index;
                 // Enter returns Nothing and ends the loop; cancel also ends it, and the segments
                 // already added stay in the document.
                 if (gp2.CommandResult() == Result.Nothing || gp2.CommandResult() != Result.Success) break;
 
                 var pt = gp2.Point();
-                // Picking an option still returns a point, and the snap is applied to that point
-                // before the segment is added.
-                if (gp2.Option() != null)
-                {
-                    if (gp2.Option().Index == orthoIdx) pt = SnapOrtho(pts[pts.Count - 1], pt);
-                    else if (gp2.Option().Index == angle45) pt = Snap45(pts[pts.Count - 1], pt);
-                }
+                if (snap == orthoIdx) pt = SnapOrtho(pts[pts.Count - 1], pt);
+                else if (snap == angle45) pt = Snap45(pts[pts.Count - 1], pt);
 
                 doc.Objects.AddLine(new Line(pts[pts.Count - 1], pt), attr);
                 pts.Add(pt);

@@ -31,11 +31,12 @@ namespace RhinoTool.Commands
             gn.SetDefaultNumber(5);
             gn.AddOption("OneSide");
             int opDouble = gn.AddOption("BothSides");
-            gn.Get();
+            // Any choice but BothSides, including no option, offsets on one side only; an option
+            // picked gives no number, and the distance is asked for again.
+            bool bothSides = false;
+            while (gn.Get() == GetResult.Option) bothSides = gn.Option().Index == opDouble;
             if (gn.CommandResult() != Result.Success) return gn.CommandResult();
 
-            // Any choice but BothSides, including no option, offsets on one side only.
-            bool bothSides = gn.Option()?.Index == opDouble;
             double dist = gn.Number();
             var attr = new Rhino.DocObjects.ObjectAttributes { LayerIndex = LayerHelper.Offset(doc) };
 

@@ -52,6 +52,10 @@ public class DrawFastTests : HostTest
         Assert.Equal(2, Doc.Objects.Count);
         Assert.Equal(new Point3d(10, 0, 0), C(2).PointAtStart);
         Assert.Equal(new Point3d(10, 10, 0), C(2).PointAtEnd);
+        // An option snaps the point then picked and adds no segment of its own.
+        Assert.Equal(Result.Success, Run("QLine", "100,0", "Ortho", "110,3", "Free", "120,3", "45deg", ""));
+        Assert.Equal(4, Doc.Objects.Count);
+        Assert.Equal((P(100, 0), P(110, 0), P(120, 3)), (C(3).PointAtStart, C(3).PointAtEnd, C(4).PointAtEnd));
     }
 
     [Fact]
@@ -125,6 +129,11 @@ public class DrawFastTests : HostTest
         Assert.Equal(2e6, C(1).GetLength(), 3);
         Box(2, -1e6, 7, 1e6, 7);
         Assert.Equal("CONSTRUCTION", Lay(1));
+        // An option rotates the line placed at the point then picked and adds no line of its own.
+        Assert.Equal(Result.Success, Run("QConstLine", "Vertical", "5,5", "Angle", "30", "0,0", ""));
+        Box(3, 5, -999995, 5, 1000005);
+        Box(4, -866025.404, -500000, 866025.404, 500000);
+        Assert.EndsWith("đã tạo 2 construction line.", Output.TrimEnd());
     }
 
     // --- rules ---

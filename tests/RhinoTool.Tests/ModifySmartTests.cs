@@ -170,11 +170,12 @@ public class ModifySmartTests : HostTest
     {
         Doc.Objects.AddCircle(new Circle(P(0, 0), 10));
         Doc.Objects.AddCircle(new Circle(P(50, 0), 4));
-        Run("SOffset", "1", "BothSides");
-        Run("SOffset", "2", "BothSides");
+        // After BothSides the distance is asked for again; Enter takes the default.
+        Run("SOffset", "1", "BothSides", "8");
+        Run("SOffset", "2", "BothSides", "");
         // Radius 4 - 5 is no circle: that side adds nothing.
         var radii = Doc.Objects.Skip(2).Select(o => Math.Round(((ArcCurve)o.Geometry).Arc.Radius, 6));
-        Assert.Equal(new[] { 15.0, 5.0, 9.0 }, radii);
+        Assert.Equal(new[] { 18.0, 2.0, 9.0 }, radii);
     }
 
     [Fact]
