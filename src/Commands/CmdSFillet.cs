@@ -48,6 +48,8 @@ namespace RhinoTool.Commands
             // Both branches give the vertex count minus one, so for a closed polyline the repeated
             // end point is skipped and indices wrap through modulo n.
             int n = polyline.IsClosed ? pts.Count - 1 : pts.Count - 1;
+            // Setback point where the previous corner's arc ends, and where the first one starts.
+            Point3d last = Point3d.Unset, first = Point3d.Unset;
             for (int i = 0; i < n; i++)
             {
                 int prev = (i - 1 + n) % n;
@@ -58,25 +60,23 @@ namespace RhinoTool.Commands
                 // Half the interior angle; the dot product is clamped to [-1, 1] so rounding
                 // cannot push Acos out of range and return NaN.
                 double angle = Math.Acos(Math.Max(-1, Math.Min(1, v1 * v2))) / 2.0;
-                // Near-straight corners (half angle under 0.01 rad) get a plain line instead,
-                // since tan would explode the setback distance.
-                if (angle < 0.01)
-                {
-                    newCurves.Add(new Line(p0, p2).ToNurbsCurve());
-                    continue;
-                }
                 // Setback along each edge is r / tan(half angle); for a 90° corner the half angle
-                // is 45°, so r = 5 gives dist = 5.
-                double dist = r / Math.Tan(angle);
+                // is 45°, so r = 5 gives dist = 5. Corners that fold back (half angle under
+                // 0.01 rad) stay sharp, since tan would explode the setback distance.
+                double dist = angle < 0.01 ? 0 : r / Math.Tan(angle);
                 var p1f = p0 + v1 * dist;
                 var p2f = p0 + v2 * dist;
                 if (i > 0)
-                    newCurves.Add(new Line(pts[i == 0 ? n - 1 : i - 1], p1f).ToNurbsCurve());
-                // Three-point arc through the two setback points and the corner itself, not a
-                // tangent arc centred off the corner.
-                var arc = new Arc(p1f, p0, p2f);
+                    newCurves.Add(new Line(last, p1f).ToNurbsCurve());
+                else first = p1f;
+                last = p2f;
+                // Arc of radius r tangent to both edges: its centre lies r / sin(half angle) from
+                // the corner along the bisector, and its middle r nearer the corner.
+                var bis = v1 + v2; bis.Unitize();
+                var arc = new Arc(p1f, p0 + bis * (r / Math.Sin(angle) - r), p2f);
                 if (arc.IsValid) newCurves.Add(arc.ToNurbsCurve());
             }
+            newCurves.Add(new Line(last, first).ToNurbsCurve());
             if (newCurves.Count == 0) return Result.Failure;
 
             // Joining uses model tolerance, so pieces whose ends do not meet within it stay as

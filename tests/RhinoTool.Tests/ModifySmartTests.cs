@@ -30,12 +30,14 @@ public class ModifySmartTests : HostTest
     [Fact]
     public void SFilletReplacesThePolylineWithCornerPieces()
     {
-        Rect(0, 0, 10, 10);
-        Assert.Equal(Result.Success, Run("SFillet", "1", "2"));
+        Rect(-50, -25, 50, 25);
+        Assert.Equal(Result.Success, Run("SFillet", "1", "5"));
         Assert.Null(O(1));
-        // Each corner gets a three-point arc through the corner; the pieces join into four curves.
-        Assert.Equal(4, Doc.Objects.Count);
-        Assert.Equal(Math.PI * Math.Sqrt(2), C(2).GetLength(), 6);
+        // Edges between the setback points and tangent arcs of radius 5 join into one closed curve.
+        Assert.Equal(1, Doc.Objects.Count);
+        Assert.True(C(2).IsClosed);
+        Assert.Equal(2 * (90 + 40) + 10 * Math.PI, C(2).GetLength(), 6);
+        Box(2, -50, -25, 50, 25);
     }
 
     [Fact]
