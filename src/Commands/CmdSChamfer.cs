@@ -42,12 +42,13 @@ namespace RhinoTool.Commands
 
             var result = new System.Collections.Generic.List<Point3d>();
             var pts = polyline.ToList();
-            // Both branches give the vertex count minus one, so the closing duplicate point is
-            // excluded and neighbours wrap modulo n.
-            int n = polyline.IsClosed ? pts.Count - 1 : pts.Count - 1;
+            // A closed polyline leaves out its closing duplicate point and neighbours wrap modulo
+            // n; an open one keeps its end points as they are.
+            int n = polyline.IsClosed ? pts.Count - 1 : pts.Count;
             for (int i = 0; i < n; i++)
             {
                 var p = pts[i];
+                if (!polyline.IsClosed && (i == 0 || i == n - 1)) { result.Add(p); continue; }
                 var pn = pts[(i + 1) % n];
                 var pp = pts[(i - 1 + n) % n];
                 var v1 = (pp - p); var len1 = v1.Length; v1.Unitize();

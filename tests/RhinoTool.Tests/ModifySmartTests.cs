@@ -52,6 +52,19 @@ public class ModifySmartTests : HostTest
     }
 
     [Fact]
+    public void SChamferKeepsTheEndsOfAnOpenPolyline()
+    {
+        Doc.Objects.AddPolyline(new[] { P(0, 300), P(50, 300), P(50, 350) });
+        Doc.Objects.AddLine(P(0, 0), P(10, 0));
+        Assert.Equal(Result.Success, Run("SChamfer", "1", "5"));
+        Assert.Equal(Result.Success, Run("SChamfer", "2", "5"));
+        C(3).TryGetPolyline(out Polyline pl);
+        Assert.Equal(new[] { P(0, 300), P(45, 300), P(50, 305), P(50, 350) }, pl);
+        Assert.Equal(90 + 5 * Math.Sqrt(2), C(3).GetLength(), 6);
+        Assert.Equal((P(0, 0), P(10, 0)), (C(4).PointAtStart, C(4).PointAtEnd));
+    }
+
+    [Fact]
     public void STrimDropsThePieceNearTheClick()
     {
         Doc.Objects.AddLine(P(0, 0), P(20, 0));
