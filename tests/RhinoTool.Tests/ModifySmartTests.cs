@@ -30,12 +30,14 @@ public class ModifySmartTests : HostTest
     [Fact]
     public void SFilletReplacesThePolylineWithCornerPieces()
     {
-        Rect(0, 0, 10, 10);
-        Assert.Equal(Result.Success, Run("SFillet", "1", "2"));
+        Rect(-50, -25, 50, 25);
+        Assert.Equal(Result.Success, Run("SFillet", "1", "5"));
         Assert.Null(O(1));
-        // Each corner gets a three-point arc through the corner; the pieces join into four curves.
-        Assert.Equal(4, Doc.Objects.Count);
-        Assert.Equal(Math.PI * Math.Sqrt(2), C(2).GetLength(), 6);
+        // Edges between the setback points and tangent arcs of radius 5 join into one closed curve.
+        Assert.Equal(1, Doc.Objects.Count);
+        Assert.True(C(2).IsClosed);
+        Assert.Equal(2 * (90 + 40) + 10 * Math.PI, C(2).GetLength(), 6);
+        Box(2, -50, -25, 50, 25);
     }
 
     [Fact]
@@ -47,6 +49,19 @@ public class ModifySmartTests : HostTest
         Assert.True(C(2).IsClosed);
         Assert.Equal(44 + 8 * Math.Sqrt(2), C(2).GetLength(), 6);
         Assert.Contains("SChamfer: D=2.00mm", Output);
+    }
+
+    [Fact]
+    public void SChamferKeepsTheEndsOfAnOpenPolyline()
+    {
+        Doc.Objects.AddPolyline(new[] { P(0, 300), P(50, 300), P(50, 350) });
+        Doc.Objects.AddLine(P(0, 0), P(10, 0));
+        Assert.Equal(Result.Success, Run("SChamfer", "1", "5"));
+        Assert.Equal(Result.Success, Run("SChamfer", "2", "5"));
+        C(3).TryGetPolyline(out Polyline pl);
+        Assert.Equal(new[] { P(0, 300), P(45, 300), P(50, 305), P(50, 350) }, pl);
+        Assert.Equal(90 + 5 * Math.Sqrt(2), C(3).GetLength(), 6);
+        Assert.Equal((P(0, 0), P(10, 0)), (C(4).PointAtStart, C(4).PointAtEnd));
     }
 
     [Fact]
@@ -170,11 +185,12 @@ public class ModifySmartTests : HostTest
     {
         Doc.Objects.AddCircle(new Circle(P(0, 0), 10));
         Doc.Objects.AddCircle(new Circle(P(50, 0), 4));
-        Run("SOffset", "1", "BothSides");
-        Run("SOffset", "2", "BothSides");
+        // After BothSides the distance is asked for again; Enter takes the default.
+        Run("SOffset", "1", "BothSides", "8");
+        Run("SOffset", "2", "BothSides", "");
         // Radius 4 - 5 is no circle: that side adds nothing.
         var radii = Doc.Objects.Skip(2).Select(o => Math.Round(((ArcCurve)o.Geometry).Arc.Radius, 6));
-        Assert.Equal(new[] { 15.0, 5.0, 9.0 }, radii);
+        Assert.Equal(new[] { 18.0, 2.0, 9.0 }, radii);
     }
 
     [Fact]
