@@ -31,7 +31,7 @@ namespace RhinoTool.Commands
         /// <summary>
         /// Prefixes hợp lệ và phân loại item codes
         /// </summary>
-        private static readonly string[] ItemPrefixes = new[]
+        internal static readonly string[] ItemPrefixes = new[]
         {
             "PNL-",   // Panel
             "WP-",    // Wall Panel
@@ -53,9 +53,10 @@ namespace RhinoTool.Commands
         {
             // ── Step 1: Collect all objects with text labels ──────────────
             List<string> labels = new List<string>();
+            int bomLayer = doc.Layers.FindByFullPath("BOM", RhinoMath.UnsetIntIndex); // bảng BOMTable đã đặt, không đếm
             foreach (RhinoObject obj in doc.Objects)
             {
-                if (obj.IsDeleted) continue;
+                if (obj.IsDeleted || obj.Attributes.LayerIndex == bomLayer) continue;
 
                 // Kiểm tra TextObject
                 var txt = obj as TextObject;

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RhinoTool.Core.Helpers;
-using RhinoTool.Core.Constants;
 
 namespace RhinoTool.Commands
 {
@@ -481,7 +480,7 @@ namespace RhinoTool.Commands
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
             // --- 1. Gom nhãn item và cộng số lượng (bỏ qua các bảng BOM đã đặt, trên layer BOM) ---
-            var attr = new ObjectAttributes { LayerIndex = LayerHelper.BOM(doc) };
+            var attr = new ObjectAttributes { LayerIndex = doc.Layers.FindByFullPath("BOM", RhinoMath.UnsetIntIndex) };
             var items = new SortedDictionary<string, int>(StringComparer.Ordinal);
             foreach (var obj in doc.Objects)
             {
@@ -489,15 +488,16 @@ namespace RhinoTool.Commands
                 string label = (obj.Geometry as TextEntity)?.PlainText ?? (obj.Geometry as TextDot)?.Text;
                 label = label?.Trim();
                 if (string.IsNullOrEmpty(label) ||
-                    !BomConstants.ItemPrefixes.Any(p => label.StartsWith(p, StringComparison.OrdinalIgnoreCase))) continue;
+                    !CmdAutoBOM.ItemPrefixes.Any(p => label.StartsWith(p, StringComparison.OrdinalIgnoreCase))) continue;
 
                 string code = label;
                 int qty = 1;
-                int sep = label.IndexOf('×');
-                if (sep > 0)
+                char sep = label.Contains('×') ? '×' : 'x';   // "CODE×N" hoặc "CODExN" như AutoBOM
+                if (label.Contains(sep))
                 {
-                    code = label.Substring(0, sep).Trim();
-                    if (!int.TryParse(label.Substring(sep + 1).Trim(), out qty)) qty = 1;
+                    string[] parts = label.Split(sep);
+                    code = parts[0].Trim();
+                    int.TryParse(parts[1].Trim(), out qty);
                 }
                 items[code] = items.TryGetValue(code, out int q) ? q + qty : qty;
             }
@@ -507,6 +507,7 @@ namespace RhinoTool.Commands
                 RhinoApp.WriteLine("BOMTable: Không tìm thấy item nào (cần nhãn dạng PNL-001, WP-A01...).");
                 return Result.Nothing;
             }
+            attr.LayerIndex = LayerHelper.BOM(doc);
 
             // --- 2. Điểm đặt bảng (góc trên trái) ---
             var gp = new GetPoint();

@@ -121,14 +121,15 @@ public class AdvancedTests : HostTest
     public void BOMTableTabulatesItemLabels()
     {
         Assert.Equal(Result.Nothing, Run("BOMTable"));
-        Add(new TextEntity { PlainText = "PNL-001×2" }); Add(new TextEntity { PlainText = "pnl-001" });
+        Assert.Equal(-1, Doc.Layers.FindByFullPath("BOM", -1));
+        Add(new TextEntity { PlainText = "CP-002x2" }); Add(new TextEntity { PlainText = "PNL-001×2" }); Add(new TextEntity { PlainText = "pnl-001" });
         Add(new TextDot("WP-A01", Point3d.Origin)); Add(new TextEntity { PlainText = "7" });
         Assert.Equal(Result.Success, Run("BOMTable", "0,0"));
-        Assert.Equal(9, On("BOM").Count(o => o.Geometry is Curve));
-        Assert.Equal(new[] { "No.", "Item", "Qty", "1", "PNL-001", "2", "2", "WP-A01", "1", "3", "pnl-001", "1" }, Texts("BOM"));
-        Assert.Contains("BOMTable: 3 items, tổng 4 cái.", Output);
+        Assert.Equal(10, On("BOM").Count(o => o.Geometry is Curve));
+        Assert.Equal(new[] { "No.", "Item", "Qty", "1", "CP-002", "2", "2", "PNL-001", "2", "3", "WP-A01", "1", "4", "pnl-001", "1" }, Texts("BOM"));
+        Assert.Contains("BOMTable: 4 items, tổng 6 cái.", Output);
         Run("BOMTable", "0,-50");
-        Assert.Equal(2, Output.Split("tổng 4 cái").Length - 1);
+        Assert.Equal(2, Output.Split("tổng 6 cái").Length - 1);
     }
 
     [Fact]

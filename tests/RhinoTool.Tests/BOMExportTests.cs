@@ -31,6 +31,9 @@ public class BOMExportTests : HostTest
         Assert.Contains("3,WP-A01,壁パネル Wall Panel,3,SPCC,t=1.5,ヘアライン,", csv);
         Assert.Contains("合計点数 (Total Items):,6", csv);
         Assert.Contains("TOTAL: 6 items", Output);
+        Run("BOMTable", "0,0"); Run("BOMTable", "0,-50");
+        Assert.Equal(Result.Success, Run("AutoBOM"));
+        Assert.Equal(2, Output.Split("TOTAL: 6 items").Length - 1);
     }
 
     [Fact]
