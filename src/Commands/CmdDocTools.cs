@@ -92,7 +92,8 @@ public class CmdSelDup : Command
 
     /// <summary>
     /// Chọn các object lặp lại hình học của một object trước đó (cùng loại, cùng bounding box và
-    /// cùng chiều dài trong dung sai; text phải cùng nội dung).
+    /// trong dung sai: curve cùng các điểm theo một trong hai chiều, Brep cùng diện tích và các đỉnh;
+    /// text phải cùng nội dung).
     /// </summary>
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
@@ -123,9 +124,23 @@ public class CmdSelDup : Command
         var bb = b.Geometry.GetBoundingBox(true);
         if (ba.Min.DistanceTo(bb.Min) > tol || ba.Max.DistanceTo(bb.Max) > tol) return false;
         if (a.Geometry is Curve ca && b.Geometry is Curve cb)
-            return Math.Abs(ca.GetLength() - cb.GetLength()) <= tol;
+            return Math.Abs(ca.GetLength() - cb.GetLength()) <= tol && (SamePoints(ca, cb, false, tol) || SamePoints(ca, cb, true, tol));
         if (a.Geometry is AnnotationBase ta && b.Geometry is AnnotationBase tb) return ta.PlainText == tb.PlainText;
         if (a.Geometry is TextDot da && b.Geometry is TextDot db) return da.Text == db.Text;
+        if (AsBrep(a.Geometry) is Brep ra && AsBrep(b.Geometry) is Brep rb)
+            // Mọi điểm lệch trong dung sai thì diện tích lệch tối đa khoảng dung sai × tổng chiều dài cạnh.
+            return Math.Abs(Area(ra) - Area(rb)) <= tol * ra.Edges.Sum(e => e.EdgeCurve.GetLength()) && ra.Vertices.Count == rb.Vertices.Count
+                && ra.Vertices.All(v => rb.Vertices.Any(w => v.Location.DistanceTo(w.Location) <= tol));
         return true;
     }
+
+    /// <summary>9 điểm chia đều theo chiều dài trùng nhau trong dung sai (reversed: curve b đi ngược chiều).</summary>
+    private static bool SamePoints(Curve ca, Curve cb, bool reversed, double tol) =>
+        Enumerable.Range(0, 9).All(i => At(ca, i / 8.0).DistanceTo(At(cb, reversed ? 1 - i / 8.0 : i / 8.0)) <= tol);
+
+    private static Point3d At(Curve c, double f) { c.LengthParameter(f * c.GetLength(), out double t); return c.PointAt(t); }
+
+    private static Brep AsBrep(GeometryBase g) => g as Brep ?? (g as Extrusion)?.ToBrep() ?? (g as Surface)?.ToBrep();
+
+    private static double Area(Brep b) => AreaMassProperties.Compute(b)?.Area ?? 0;
 }

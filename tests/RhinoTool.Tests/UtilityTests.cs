@@ -185,9 +185,12 @@ public class UtilityTests : HostTest
         Doc.Objects.AddText(new TextEntity { PlainText = "A" });
         Doc.Objects.AddText(new TextEntity { PlainText = "B" });
         Doc.Objects.Add(new TextDot("A", Point3d.Origin)); Doc.Objects.Add(new TextDot("A", Point3d.Origin));
+        Run("QLine", "200,0", "210,10", ""); Run("QLine", "200,10", "210,0", ""); Run("QLine", "210,10", "200,0", "");
+        Run("QCircle", "300,0", "10", ""); Run("QRect", "300,0", "20", "20"); Run("QRect", "300,0", "20", "20");
+        Run("QSurface", "PlanarClosedCurve", "11 12 13");
         Doc.Objects.Select(Obj(1).Id);
         Assert.Equal(Result.Success, Run("SelDup"));
-        Assert.Equal(new uint[] { 2, 7 }, Selected);
-        Assert.Contains("SelDup: Chọn 2 objects trùng lặp.", Output);
+        Assert.Equal(new uint[] { 2, 7, 10, 13, 16 }, Selected);
+        Assert.Contains("SelDup: Chọn 5 objects trùng lặp.", Output);
     }
 }
