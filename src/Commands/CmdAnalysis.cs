@@ -209,6 +209,7 @@ public class CmdInsertBlock : Command
 }
 
 // ─── MACRO RUNNER ────────────────────────────────────────────────
+[CommandStyle(Style.ScriptRunner)]
 public class CmdMacroRun : Command
 {
     public override string EnglishName => "MacroRun";

@@ -12,6 +12,7 @@ namespace RhinoTool.Commands
     /// <summary>
     /// ExportDXF – Xuất DXF: tất cả layers, từng layer riêng, hoặc objects được chọn
     /// </summary>
+    [CommandStyle(Style.ScriptRunner)]
     public class CmdExportDXF : Command
     {
         public override string EnglishName => "ExportDXF";

@@ -13,6 +13,7 @@ namespace RhinoTool.Commands
     /// ExportPDF – Xuất PDF đóng gói hồ sơ kỹ thuật
     /// Giải quyết: Đóng gói thiết kế đi Site, chốt hồ sơ CAD cuối cùng
     /// </summary>
+    [CommandStyle(Style.ScriptRunner)]
     public class CmdExportPDF : Command
     {
         public override string EnglishName => "ExportPDF";

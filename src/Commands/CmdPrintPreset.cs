@@ -12,6 +12,7 @@ namespace RhinoTool.Commands
     /// <summary>
     /// PrintPreset — Export PDF theo preset (A4/A3/A2/A1/A0 × tỉ lệ × có màu/B&W).
     /// </summary>
+    [CommandStyle(Style.ScriptRunner)]
     public class CmdPrintPreset : Command
     {
         public override string EnglishName => "PrintPreset";

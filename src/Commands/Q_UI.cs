@@ -117,6 +117,7 @@ namespace RhinoTool.Commands
     /// UnrollBatch — unroll nhiều Brep panel cùng lúc.
     /// Chọn nhiều surfaces → đặt lên grid, xuất DXF từng cái.
     /// </summary>
+    [CommandStyle(Style.ScriptRunner)]
     public class CmdUnrollBatch : Command
     {
         public override string EnglishName => "UnrollBatch";

@@ -8,6 +8,7 @@ namespace Rhino
     public static class RhinoApp
     {
         static readonly Stack<Queue<string>> s_macros = new Stack<Queue<string>>();
+        static readonly Stack<Command> s_running = new Stack<Command>();
         static readonly Dictionary<string, Func<string, Result>> s_builtIns = new Dictionary<string, Func<string, Result>>(StringComparer.OrdinalIgnoreCase)
         {
             ["Export"] = RunExport,
@@ -34,6 +35,12 @@ namespace Rhino
         /// <summary>Runs a macro: each word that names a command runs it, and the words after it answer its prompts.</summary>
         public static bool RunScript(string script, bool echo)
         {
+            // As in Rhino, a command runs a script only when its class has the ScriptRunner style.
+            if (s_running.Count > 0 && !(Attribute.GetCustomAttribute(s_running.Peek().GetType(), typeof(CommandStyleAttribute)) is CommandStyleAttribute style && style.Styles.HasFlag(Style.ScriptRunner)))
+            {
+                WriteLine($"Script refused: {s_running.Peek().EnglishName} is not a ScriptRunner command.");
+                return false;
+            }
             var words = new Queue<string>(SplitWords(script));
             s_macros.Push(words);
             bool ok = true;
@@ -67,7 +74,9 @@ namespace Rhino
             var cmd = Command.Find(name);
             if (cmd == null) return Result.UnknownCommand;
             var doc = RhinoDoc.ActiveDoc;
-            LastCommandResult = cmd.Run(doc, RunMode.Interactive);
+            s_running.Push(cmd);
+            try { LastCommandResult = cmd.Run(doc, RunMode.Interactive); }
+            finally { s_running.Pop(); }
             // As in Rhino, objects picked at the command's prompts are unselected when it ends.
             foreach (var o in doc.Objects.Where(o => o.PostPicked)) o.Select(false);
             return LastCommandResult;

@@ -10,6 +10,7 @@ namespace RhinoProTools.Commands.Modeling;
 /// Requires a surface or polysurface to be picked, then starts the built-in Zebra command in the
 /// document.
 /// </summary>
+[CommandStyle(Style.ScriptRunner)]
 public class CmdZebraQ : Command
 {
     public override string EnglishName => "ZebraQ";
