@@ -7,7 +7,7 @@ namespace RhinoTool.Infrastructure
 {
     public static class RoleService
     {
-        public static string CurrentUser => AppRegistry.GetClientUsername();
+        public static string CurrentUser => Environment.UserName;
         public static bool IsLeader { get; private set; }
         public static string CurrentGroup { get; private set; } = "ALL";
 
@@ -22,6 +22,7 @@ namespace RhinoTool.Infrastructure
         {
             IsLeader = false;
             CurrentGroup = "ALL";
+            _cachedConfig = LoadConfig();
 
             if (CurrentUser.Equals("operator01", StringComparison.OrdinalIgnoreCase) ||
                 CurrentUser.Equals("admin", StringComparison.OrdinalIgnoreCase))
@@ -31,7 +32,6 @@ namespace RhinoTool.Infrastructure
                 return;
             }
 
-            _cachedConfig = LoadConfig();
             if (_cachedConfig != null && _cachedConfig.TryGetValue(CurrentUser, out var config))
             {
                 IsLeader = config.Role == UserRole.Leader;

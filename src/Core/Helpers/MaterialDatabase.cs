@@ -21,7 +21,7 @@ namespace RhinoTool.Core.Helpers
             switch (material.ToUpper())
             {
                 case "AL": case "ALUMINUM": return 0.50;
-                case "SUS304": case "STAINLESS": return 0.45;
+                case "SUS304": case "SUS316": case "STAINLESS": return 0.45;
                 default: return 0.44;
             }
         }

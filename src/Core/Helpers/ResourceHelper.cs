@@ -18,6 +18,7 @@ public static class ResourceHelper
             // code runs outside the assembly that holds it.
             var uri = new Uri($"pack://application:,,,/{assemblyName};component/{relativePath}", UriKind.Absolute);
             StreamResourceInfo? info = System.Windows.Application.GetResourceStream(uri);
+            using var stream = info?.Stream;
             if (info?.Stream != null)
                 return new Icon(info.Stream);
         }

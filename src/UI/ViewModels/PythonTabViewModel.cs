@@ -304,7 +304,7 @@ namespace RhinoTool.UI.ViewModels
                 var approvedBlocks  = await FetchAssetsAsync($"{serverUrl}/api/assets/approved/RhinoTool/Block");
                 var pendingBlocks   = await FetchAssetsAsync($"{serverUrl}/api/assets/pending/RhinoTool/Block");
 
-                // 2. Sync & Download missing files to Cache
+                // 2. Sync & Download files to Cache
                 foreach (var item in approvedScripts) await SyncAssetFilesAsync(item, "Python");
                 foreach (var item in approvedBlocks)  await SyncAssetFilesAsync(item, "Block");
 
@@ -439,6 +439,7 @@ namespace RhinoTool.UI.ViewModels
                     string json = await response.Content.ReadAsStringAsync();
                     return ParseAssetJson(json);
                 }
+                response.EnsureSuccessStatusCode();
             }
             return new List<AssetInfo>();
         }
@@ -526,13 +527,8 @@ namespace RhinoTool.UI.ViewModels
             {
                 string localPath = Path.Combine(assetFolder, fileName);
                 if (!IsInsideFolder(assetFolder, localPath)) continue;
-                bool isTxt = fileName.EndsWith(".txt", StringComparison.OrdinalIgnoreCase);
-
-                if (!File.Exists(localPath) || isTxt)
-                {
-                    string downloadUrl = $"{serverUrl}/updates/assets/{item.Name}/{fileName}";
-                    await DownloadFileAsync(downloadUrl, localPath);
-                }
+                string downloadUrl = $"{serverUrl}/updates/assets/{item.Name}/{fileName}";
+                await DownloadFileAsync(downloadUrl, localPath);
             }
         }
 
@@ -882,7 +878,7 @@ namespace RhinoTool.UI.ViewModels
                             descAccumulated += line + "\n";
                         }
                     }
-                    if (string.IsNullOrWhiteSpace(UploadAssetToolTip) && !string.IsNullOrWhiteSpace(descAccumulated))
+                    if ((string.IsNullOrWhiteSpace(UploadAssetToolTip) || UploadAssetToolTip == "No description provided.") && !string.IsNullOrWhiteSpace(descAccumulated))
                     {
                         UploadAssetToolTip = descAccumulated.Trim();
                     }
@@ -971,6 +967,12 @@ namespace RhinoTool.UI.ViewModels
                 UploadAssetMainPath = mainFile;
                 UploadAssetPngPath = Path.Combine(cacheItemDir, name + ".png");
                 UploadAssetTxtPath = Path.Combine(cacheItemDir, name + ".txt");
+            }
+            else
+            {
+                UploadAssetMainPath = "";
+                UploadAssetPngPath = "";
+                UploadAssetTxtPath = "";
             }
 
             IsEditingAssetUpload = true;
