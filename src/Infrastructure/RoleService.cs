@@ -7,7 +7,7 @@ namespace RhinoTool.Infrastructure
 {
     public static class RoleService
     {
-        public static string CurrentUser => Environment.UserName;
+        public static string CurrentUser => AppRegistry.GetClientUsername();
         public static bool IsLeader { get; private set; }
         public static string CurrentGroup { get; private set; } = "ALL";
 
