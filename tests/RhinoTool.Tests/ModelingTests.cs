@@ -35,6 +35,8 @@ public class ModelingTests : HostTest
         Run("ExtrudePanel", r, "0", "6", "Custom", "0,0", "1,0");   // turned to +X at its outline
         bb = On("OUTLINE")[2].Geometry.GetBoundingBox(true);
         Assert.True(bb.Min.DistanceTo(new Point3d(50, 0, -50)) < 1e-9 && bb.Max.DistanceTo(new Point3d(56, 50, 50)) < 1e-9, $"{bb.Min} {bb.Max}");
+        Run("ExtrudePanel", Add(new PolylineCurve(new[] { P(0, 0), P(100, 0), P(0, 50), P(0, 0) })), "0", "2.5", "NegZ");   // a triangle is not turned over
+        Assert.Contains(((Brep)On("OUTLINE")[3].Geometry).Vertices, v => v.Location.DistanceTo(new Point3d(0, 50, -2.5)) < 1e-9);
     }
 
     [Fact]
@@ -84,6 +86,7 @@ public class ModelingTests : HostTest
         Assert.Contains("ClipSection: 0 section curves", Output);
         Assert.Single(Doc.Objects);
         Assert.Equal(Result.Cancel, Run("ClipSection", "Custom_Plane", "0,0", "Escape", "0,1"));
+        Assert.Equal(Result.Cancel, Run("ClipSection", "Section_Y", "50,0", "Escape"));   // no section of every brep
     }
 
     [Fact]
@@ -96,6 +99,8 @@ public class ModelingTests : HostTest
         Assert.Equal(10, outl.Length);
         Assert.All(outl, o => Assert.Equal(5, o.Geometry.GetBoundingBox(true).Max.Z, 6));
         Assert.Equal(10, ((Curve)outl[0].Geometry).GetLength(), 6);
+        Assert.Equal(Result.Success, Run("ProjectToCPlane", Add(Extrusion.Create(Rect(), 10, true))));   // a solid kept as an extrusion
+        Assert.Equal(18, On("OUTLINE").Length);
     }
 
     [Fact]

@@ -198,6 +198,8 @@ namespace Rhino.Geometry
         public Curve EdgeCurve { get; internal set; }
         /// <summary>Naked: on one face; Interior: shared by two faces.</summary>
         public EdgeAdjacency Valence { get; }
+        /// <summary>The edge as its own curve; the stand-in's edges use the whole of their edge curve.</summary>
+        public Curve DuplicateCurve() => EdgeCurve.DuplicateCurve();
     }
 
     public class BrepVertex
@@ -369,6 +371,7 @@ namespace Rhino.Geometry
         // Kernel operations that the stand-in does not perform.
         public static Brep[] CreateBooleanUnion(IEnumerable<Brep> breps, double tolerance) => null;
         public static Brep[] CreateBooleanIntersection(Brep firstBrep, Brep secondBrep, double tolerance) => null;
+        public static Brep[] CreateBooleanIntersection(IEnumerable<Brep> firstSet, IEnumerable<Brep> secondSet, double tolerance) => null;
         public static Brep[] CreateBooleanDifference(IEnumerable<Brep> firstBrep, IEnumerable<Brep> secondBrep, double tolerance) => null;
         public static Brep CreateFromMesh(Mesh mesh, bool trimmedTriangles) => null;
         public static Brep CreateEdgeSurface(IEnumerable<Curve> curves) => null;

@@ -59,6 +59,7 @@ public class CmdClipSection : Command
         // A minimum of zero lets Enter finish with nothing picked, which then means every brep in
         // the document.
         gc.GetMultiple(0, 0);
+        if (gc.CommandResult() == Result.Cancel) return Result.Cancel;
 
         var breps = new List<Brep>();
         if (gc.ObjectCount > 0)
@@ -71,10 +72,10 @@ public class CmdClipSection : Command
         }
         else
         {
-            // Only document objects whose geometry is a Brep are included; extrusions and meshes
-            // are left out of the default set.
+            // Document objects whose geometry is a Brep or an extrusion are included; meshes are
+            // left out of the default set.
             foreach (var obj in doc.Objects)
-                if (obj.Geometry is Brep br) breps.Add(br);
+                if ((obj.Geometry is Extrusion ex ? ex.ToBrep() : obj.Geometry) is Brep br) breps.Add(br);
         }
 
         var sectionAttr = new ObjectAttributes { LayerIndex = LayerHelper.Section(doc) };
@@ -85,8 +86,9 @@ public class CmdClipSection : Command
             if (sectionCurves == null) continue;
             foreach (var sc in sectionCurves)
             {
-                // Flattening onto world XY drops the Z of every section, so X and Y sections
-                // collapse onto a line or their outline in plan.
+                // Each section is first turned about the picked point until its plane lies level,
+                // so flattening onto world XY keeps the profile's true shape.
+                sc.Transform(Transform.Rotation(plane.ZAxis, Vector3d.ZAxis, pt));
                 var projCrv = Curve.ProjectToPlane(sc, Plane.WorldXY);
                 if (projCrv == null) continue;
                 // Dời theo -Y để tách khỏi model gốc

@@ -85,7 +85,8 @@ public class CmdExtrudePanel : Command
             var crv = objref.Curve();
             if (crv == null || !crv.IsClosed) continue;
             // The extrusion is built along the curve's own plane normal; the rotation below then
-            // turns that result from +Z to the chosen direction about the outline's centre.
+            // turns that result from +Z to the chosen direction about the outline's centre; NegZ
+            // moves it down by t instead, as a half turn would mirror the outline.
             var ext = Extrusion.Create(crv, t, true);
             if (ext == null) continue;
             var brep = ext.ToBrep();
@@ -93,7 +94,7 @@ public class CmdExtrudePanel : Command
             // transform.
             if (dir != Vector3d.ZAxis)
             {
-                var xform = Transform.Rotation(Vector3d.ZAxis, dir, crv.GetBoundingBox(true).Center);
+                var xform = dir == -Vector3d.ZAxis ? Transform.Translation(dir * t) : Transform.Rotation(Vector3d.ZAxis, dir, crv.GetBoundingBox(true).Center);
                 brep.Transform(xform);
             }
             doc.Objects.AddBrep(brep, attr);

@@ -46,12 +46,12 @@ public class CmdProjectToCPlane : Command
                 doc.Objects.AddPoint(closest, attr);
                 count++;
             }
-            else if (geo is Brep brep)
+            else if ((geo is Extrusion ex ? ex.ToBrep() : geo) is Brep brep)
             {
                 // Project all brep edges
                 foreach (var edge in brep.Edges)
                 {
-                    var proj = Curve.ProjectToPlane(edge.EdgeCurve, cplane);
+                    var proj = Curve.ProjectToPlane(edge.DuplicateCurve(), cplane);
                     if (proj != null) { doc.Objects.AddCurve(proj, attr); count++; }
                 }
             }

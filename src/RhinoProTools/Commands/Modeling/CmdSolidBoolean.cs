@@ -37,8 +37,8 @@ namespace RhinoProTools.Commands.Modeling
                 go.SetCommandPrompt("Chọn tất cả breps (Union/Intersection)");
                 go.GeometryFilter = ObjectType.Brep;
                 go.EnablePreSelect(true, true);
-                // At least two objects are required; the intersection path reads breps[0] and
-                // breps[1] and uses no others.
+                // At least two objects are required; the intersection path intersects breps[0] and
+                // breps[1], then that result with each further brep.
                 go.GetMultiple(2, 0);
                 if (go.CommandResult() != Result.Success) return go.CommandResult();
 
@@ -48,7 +48,11 @@ namespace RhinoProTools.Commands.Modeling
                 if (opt == idxUnion)
                     results = Brep.CreateBooleanUnion(breps, doc.ModelAbsoluteTolerance);
                 else
+                {
                     results = Brep.CreateBooleanIntersection(breps[0], breps[1], doc.ModelAbsoluteTolerance);
+                    for (int i = 2; i < breps.Length && results != null && results.Length > 0; i++)
+                        results = Brep.CreateBooleanIntersection(results, new[] { breps[i] }, doc.ModelAbsoluteTolerance);
+                }
 
                 // RhinoCommon returns null or an empty array when the boolean cannot be solved;
                 // both count as failure.
@@ -216,12 +220,14 @@ namespace RhinoProTools.Commands.Modeling
             {
                 var pt = joined.Vertices[i];
                 var nor = joined.Normals[i];
-                var ray = new Ray3d(new Point3d(pt), new Vector3d(nor));
+                // The normals of a solid's mesh point outward, so the ray starts just inside the
+                // surface, clear of its own vertex, and runs inward to the opposite wall.
+                var ray = new Ray3d(new Point3d(pt) - new Vector3d(nor) * doc.ModelAbsoluteTolerance, -new Vector3d(nor));
 
                 double dist = Rhino.Geometry.Intersect.Intersection.MeshRay(joined, ray);
                 // A ray that hits nothing gives a negative value; such vertices are treated as
                 // nominal and counted green.
-                double actualThick = dist > 0 ? dist : refThick;
+                double actualThick = dist > 0 ? dist + doc.ModelAbsoluteTolerance : refThick;
 
                 System.Drawing.Color col;
                 // Bounds are exclusive, so a thickness of exactly nominal ± tolerance counts as

@@ -49,7 +49,7 @@ public class CmdSurfaceCheck : Command
                 // closed solid.
                 if (edge.Valence == EdgeAdjacency.Naked)
                 {
-                    doc.Objects.AddCurve(edge.EdgeCurve, nakedAttr);
+                    doc.Objects.AddCurve(edge.DuplicateCurve(), nakedAttr);
                     nakedCount++;
                 }
                 else if (edge.Valence == EdgeAdjacency.NonManifold)
