@@ -45,9 +45,9 @@ namespace RhinoTool.Commands
             var pts = polyline.ToList();
             if (pts.Count < 3) return Result.Failure;
 
-            // Both branches give the vertex count minus one, so for a closed polyline the repeated
-            // end point is skipped and indices wrap through modulo n.
-            int n = polyline.IsClosed ? pts.Count - 1 : pts.Count - 1;
+            // A closed polyline skips its repeated end point and indices wrap through modulo n; an
+            // open one keeps its end points as they are and fillets only its inner corners.
+            int n = polyline.IsClosed ? pts.Count - 1 : pts.Count;
             // Setback point where the previous corner's arc ends, and where the first one starts.
             Point3d last = Point3d.Unset, first = Point3d.Unset;
             for (int i = 0; i < n; i++)
@@ -55,6 +55,12 @@ namespace RhinoTool.Commands
                 int prev = (i - 1 + n) % n;
                 int next = (i + 1) % n;
                 var p1 = pts[prev]; var p0 = pts[i]; var p2 = pts[next];
+                if (!polyline.IsClosed && (i == 0 || i == n - 1))
+                {
+                    if (i > 0) newCurves.Add(new Line(last, p0).ToNurbsCurve());
+                    last = p0;
+                    continue;
+                }
                 var v1 = (p1 - p0); v1.Unitize();
                 var v2 = (p2 - p0); v2.Unitize();
                 // Half the interior angle; the dot product is clamped to [-1, 1] so rounding
@@ -76,7 +82,7 @@ namespace RhinoTool.Commands
                 var arc = new Arc(p1f, p0 + bis * (r / Math.Sin(angle) - r), p2f);
                 if (arc.IsValid) newCurves.Add(arc.ToNurbsCurve());
             }
-            newCurves.Add(new Line(last, first).ToNurbsCurve());
+            if (polyline.IsClosed) newCurves.Add(new Line(last, first).ToNurbsCurve());
             if (newCurves.Count == 0) return Result.Failure;
 
             // Joining uses model tolerance, so pieces whose ends do not meet within it stay as

@@ -41,6 +41,16 @@ public class ModifySmartTests : HostTest
     }
 
     [Fact]
+    public void SFilletKeepsTheEndsOfAnOpenPolyline()
+    {
+        Doc.Objects.AddPolyline(new[] { P(0, 300), P(50, 300), P(50, 350) });
+        Assert.Equal(Result.Success, Run("SFillet", "1", "5"));
+        Assert.False(C(2).IsClosed);
+        Assert.Equal((P(0, 300), P(50, 350)), (C(2).PointAtStart, C(2).PointAtEnd));
+        Assert.Equal(90 + 2.5 * Math.PI, C(2).GetLength(), 6);
+    }
+
+    [Fact]
     public void SChamferCutsEveryCornerOfAClosedPolyline()
     {
         Rect(0, 0, 10, 20);
