@@ -44,7 +44,8 @@ namespace RhinoTool.Commands
                 if (gp.CommandResult() == Result.Nothing || gp.CommandResult() != Result.Success) break;
                 var pt = gp.Point();
 
-                foreach (var obj in doc.Objects.GetObjectList(ObjectType.Curve))
+                foreach (var obj in doc.Objects.GetObjectList(ObjectType.Curve).OrderBy(o =>
+                    o.Geometry is Curve c && c.ClosestPoint(pt, out double tc) ? pt.DistanceTo(c.PointAt(tc)) : double.MaxValue))
                 {
                     // Cutting curves are never trimmed themselves.
                     if (goCut.Objects().Any(r => r.ObjectId == obj.Id)) continue;
@@ -52,8 +53,8 @@ namespace RhinoTool.Commands
                     if (crv == null) continue;
                     double t;
                     crv.ClosestPoint(pt, out t);
-                    // Only curves within 20 model units of the click are candidates; the first
-                    // matching one in document order is used.
+                    // Only curves within 20 model units of the click are candidates; the nearest
+                    // one that a cutting curve crosses is used.
                     if (pt.DistanceTo(crv.PointAt(t)) > 20) continue;
 
                     var allParams = new System.Collections.Generic.List<double>();
@@ -77,9 +78,9 @@ namespace RhinoTool.Commands
                     {
                         double ts;
                         seg.ClosestPoint(pt, out ts);
-                        // A segment within 5 units of the click is the one dropped; every other
-                        // segment is kept.
-                        if (pt.DistanceTo(seg.PointAt(ts)) > 5)
+                        // A segment within 5 units of the click, or as near to it as the curve
+                        // is, is the one dropped; every other segment is kept.
+                        if (pt.DistanceTo(seg.PointAt(ts)) > Math.Max(5, pt.DistanceTo(crv.PointAt(t)) + doc.ModelAbsoluteTolerance))
                             doc.Objects.AddCurve(seg, attr);
                     }
                     // Only one curve is trimmed per click.

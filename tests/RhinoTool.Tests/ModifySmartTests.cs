@@ -86,6 +86,17 @@ public class ModifySmartTests : HostTest
     }
 
     [Fact]
+    public void STrimTrimsTheCurveNearestTheClick()
+    {
+        Doc.Objects.AddLine(P(0, 0), P(20, 0));
+        Doc.Objects.AddLine(P(0, 3), P(20, 3));
+        Doc.Objects.AddLine(P(10, -5), P(10, 5));
+        Assert.Equal(Result.Success, Run("STrim", "3", "15,2.5", ""));
+        Assert.Equal(20, C(1).GetLength(), 9);
+        Assert.Equal((P(0, 3), P(10, 3)), (C(4).PointAtStart, C(4).PointAtEnd));
+    }
+
+    [Fact]
     public void SExtendReachesTheBoundary()
     {
         Doc.Objects.AddLine(P(0, 0), P(5, 0));
