@@ -82,9 +82,10 @@ namespace RhinoTool.Commands
                 var selLayer=go.Object(0).Object().Attributes.LayerIndex;
                 _savedVisible=new bool[doc.Layers.Count];
                 for(int i=0;i<doc.Layers.Count;i++) _savedVisible[i]=doc.Layers[i].IsVisible;
-                // Every other layer is hidden, including parent layers. Hiding a parent may also
-                // hide the chosen layer if it is nested.
-                for(int i=0;i<doc.Layers.Count;i++) doc.Layers[i].IsVisible=(i==selLayer);
+                // Every other layer is hidden but the chosen layer's parents, which would hide it
+                // too; the chosen layer becomes current, since the current layer cannot be hidden.
+                doc.Layers.SetCurrentLayerIndex(selLayer,true);
+                for(int i=0;i<doc.Layers.Count;i++) doc.Layers[i].IsVisible=(i==selLayer||doc.Layers[selLayer].IsChildOf(i));
                 _isIsolated=true;
                 RhinoApp.WriteLine($"LIso: Chỉ hiện layer [{doc.Layers[selLayer].Name}]. Chạy lại LIso để restore.");
             }

@@ -154,14 +154,24 @@ namespace Rhino.DocObjects
 
     public class Layer
     {
+        internal LayerTable Table;
         public int Index { get; internal set; } = -1;
+        public Guid Id { get; } = Guid.NewGuid();
+        public Guid ParentLayerId { get; set; }
         public string Name { get; set; }
-        public string FullPath => Name;
+        public string FullPath => Table?.FindId(ParentLayerId) is Layer parent ? parent.FullPath + "::" + Name : Name;
         public Color Color { get; set; } = Color.Black;
         public bool IsVisible { get; set; } = true;
         public bool IsLocked { get; set; }
         public bool IsDeleted { get; internal set; }
 
+        /// <summary>Whether this layer sits under the layer at that index, at any depth.</summary>
+        public bool IsChildOf(int layerIndex)
+        {
+            for (var p = Table?.FindId(ParentLayerId); p != null; p = Table.FindId(p.ParentLayerId))
+                if (p.Index == layerIndex) return true;
+            return false;
+        }
     }
 
     public class Group

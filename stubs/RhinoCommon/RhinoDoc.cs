@@ -192,6 +192,7 @@ namespace Rhino
         {
             if (layer == null || string.IsNullOrEmpty(layer.Name) || FindName(layer.Name) != null) return -1;
             layer.Index = _layers.Count;
+            layer.Table = this;
             _layers.Add(layer);
             return layer.Index;
         }
@@ -203,6 +204,8 @@ namespace Rhino
             var l = _layers.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.FullPath, layerPath, StringComparison.OrdinalIgnoreCase));
             return l?.Index ?? notFoundReturnValue;
         }
+
+        internal Layer FindId(Guid layerId) => _layers.FirstOrDefault(x => x.Id == layerId);
 
         public Layer FindName(string layerName) =>
             _layers.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, layerName, StringComparison.OrdinalIgnoreCase));

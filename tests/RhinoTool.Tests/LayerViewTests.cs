@@ -41,6 +41,18 @@ public class LayerViewTests : HostTest
     }
 
     [Fact]
+    public void LIsoKeepsTheParentsOfANestedLayerAndMakesItCurrent()
+    {
+        int p = Layer("P"); int c = Doc.Layers.Add(new Layer { Name = "C", ParentLayerId = Doc.Layers[p].Id });
+        Doc.Objects.AddLine(Point3d.Origin, new Point3d(1, 0, 0), new ObjectAttributes { LayerIndex = c });
+        Assert.Equal(Result.Success, Run("LIso", "1"));
+        Assert.Equal(new[] { false, true, true }, Doc.Layers.Select(l => l.IsVisible));
+        Assert.Equal(c, Doc.Layers.CurrentLayerIndex);   // the Default layer, current before, can then be hidden
+        Assert.Equal(Result.Success, Run("LIso"));
+        Assert.True(Doc.Layers.All(l => l.IsVisible));
+    }
+
+    [Fact]
     public void LColorColoursTheStandardLayersThatExist()
     {
         int o = Layer("OUTLINE"); int x = Layer("X");
