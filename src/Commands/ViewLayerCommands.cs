@@ -144,6 +144,7 @@ namespace RhinoTool.Commands
             go.AddOption("JapaneseStd"); int ti=go.AddOption("DarkTheme");
             go.AddOption("PrintReady");
             go.Get();
+            if(go.CommandResult()!=Result.Success) return go.CommandResult();
             // The dark flag and the chosen theme do not change the colours applied. The same table
             // is used for every option.
             bool dark=go.Option()?.Index==ti;

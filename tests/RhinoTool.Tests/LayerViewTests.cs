@@ -56,6 +56,8 @@ public class LayerViewTests : HostTest
     public void LColorColoursTheStandardLayersThatExist()
     {
         int o = Layer("OUTLINE"); int x = Layer("X");
+        Assert.Equal(Result.Cancel, Run("LColor", "Escape"));
+        Assert.Equal(Color.Black, Doc.Layers[o].Color);
         Assert.Equal(Result.Success, Run("LColor", "DarkTheme"));
         Assert.Equal(Color.White, Doc.Layers[o].Color);
         Assert.Equal(Color.Black, Doc.Layers[x].Color);
