@@ -45,7 +45,7 @@ public class CmdQBreakLine : Command
         double amp = len * 0.04;
 
         List<Point3d> pts = new();
-        pts.Add(start);
+        if (type != optS) pts.Add(start);
 
         if (type == optZ)
         {
@@ -75,9 +75,8 @@ public class CmdQBreakLine : Command
             // Cylindrical: hai đường song song (double sine wave)
             var pts2 = new List<Point3d>();
             int n = 16;
-            // The loop includes t=0 and t=1, so the upper curve also gets start and end added,
-            // giving two duplicate points at its ends; the two curves are offset ±amp, so they
-            // never cross.
+            // The loop includes t=0 and t=1, so both curves run the full span offset ±amp from
+            // the wave, and they never cross.
             for (int i = 0; i <= n; i++)
             {
                 double t   = (double)i / n;
@@ -89,7 +88,7 @@ public class CmdQBreakLine : Command
             var crv2 = Curve.CreateInterpolatedCurve(pts2, 3);
             if (crv2 != null) doc.Objects.AddCurve(crv2, attrs);
         }
-        pts.Add(end);
+        if (type != optS) pts.Add(end);
 
         // Zigzag uses degree 1 to keep sharp corners, and the other styles use degree 3 for smooth
         // curves.

@@ -45,6 +45,9 @@ public class AdvancedTests : HostTest
         Assert.Equal(8, z.GetBoundingBox(true).Diagonal.Y, 6);
         Run("QBreakLine", "Cylindrical", "0,0", "100,0");
         Assert.Equal(3, On("OUTLINE").Length);
+        // The two waves stay ±4 apart from end to end.
+        var ends = On("OUTLINE").Skip(1).Select(o => (Curve)o.Geometry).Select(c => (Math.Round(c.PointAtStart.Y, 6), Math.Round(c.PointAtEnd.Y, 6)));
+        Assert.Equal(new[] { (-4.0, -4.0), (4.0, 4.0) }, ends);
     }
 
     [Fact]
