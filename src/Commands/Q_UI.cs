@@ -95,11 +95,13 @@ namespace RhinoTool.Commands
             }
             if (bbox.IsValid)
             {
-                // Width and height are measured along the projection plane's own X and Y axes.
+                // Width and height are measured along the projection plane's own X and Y axes, and
+                // the label lies in that plane, 12 below the profile.
                 double w = size.Diagonal.X;
                 double h = size.Diagonal.Y;
                 var txt = DimHelper.MakeText($"Profile: {w:F1}×{h:F1}",
-                    new Point3d(bbox.Min.X, bbox.Min.Y - 12, 0), 4, TextJustification.BottomLeft);
+                    projPlane.PointAt(size.Min.X, size.Min.Y - 12), 4, TextJustification.BottomLeft);
+                txt.Plane = new Plane(txt.Plane.Origin, projPlane.XAxis, projPlane.YAxis);
                 doc.Objects.AddText(txt, dimAttr);
             }
 

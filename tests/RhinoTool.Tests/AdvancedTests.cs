@@ -82,6 +82,8 @@ public class AdvancedTests : HostTest
         Assert.Equal(new[] { "Profile: 100.0×50.0" }, Texts("ANNOTATION"));
         Assert.Equal(Result.Success, Run("PanelProfile", "1", "Right_WorldYZ"));   // along the plane's own axes
         Assert.Equal("Profile: 50.0×10.0", Texts("ANNOTATION")[1]);
+        var label = (TextEntity)On("ANNOTATION")[1].Geometry;   // in the YZ plane, below the profile
+        Assert.Equal((new Point3d(0, 0, -12), Vector3d.XAxis), (label.Plane.Origin, label.Plane.ZAxis));
     }
 
     [Fact]

@@ -35,7 +35,7 @@ namespace Rhino.Geometry
 
         internal bool IsValid => ZAxis.Length > 0.5 && XAxis.Length > 0.5 && YAxis.Length > 0.5 && Origin.IsValid;
 
-        internal Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
+        public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
 
         /// <summary>The point's coordinates in this plane (x, y and height above it).</summary>
         internal Point3d Local(Point3d p) { var d = p - Origin; return new Point3d(d * XAxis, d * YAxis, d * ZAxis); }
