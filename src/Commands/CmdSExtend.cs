@@ -21,8 +21,8 @@ namespace RhinoTool.Commands
             var goB = new GetObject();
             goB.SetCommandPrompt("Chọn boundary curves");
             goB.GeometryFilter = ObjectType.Curve;
-            // Boundaries cannot come from a preselection, so a preselection is left for the curves
-            // to extend.
+            // Neither prompt takes a preselection: the boundaries picked here stay selected, and the
+            // second prompt would otherwise take them as the curves to extend.
             goB.EnablePreSelect(false, true);
             goB.GetMultiple(1, 0);
             if (goB.CommandResult() != Result.Success) return goB.CommandResult();
@@ -37,6 +37,7 @@ namespace RhinoTool.Commands
             var goE = new GetObject();
             goE.SetCommandPrompt("Chọn curves cần extend");
             goE.GeometryFilter = ObjectType.Curve;
+            goE.EnablePreSelect(false, true);
             goE.GetMultiple(1, 0);
             if (goE.CommandResult() != Result.Success) return goE.CommandResult();
 
