@@ -55,15 +55,16 @@ namespace RhinoTool.Commands
     {
         public override string EnglishName => "LIso";
         /// <summary>
-        /// Static state is shared across all documents for the whole session. Running the command
-        /// again in another document restores using this state.
+        /// Static state for the whole session, kept with the document it was saved in: in another
+        /// document the command isolates again. LRestore clears the flag.
         /// </summary>
-        private static bool _isIsolated=false;
+        internal static bool _isIsolated=false;
         private static bool[]? _savedVisible=null;
+        private static uint _savedDoc;
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            if(_isIsolated)
+            if(_isIsolated&&_savedDoc==doc.RuntimeSerialNumber)
             {
                 // Restore
                 if(_savedVisible!=null)
@@ -81,6 +82,7 @@ namespace RhinoTool.Commands
                 // This is the layer of the first picked object only.
                 var selLayer=go.Object(0).Object().Attributes.LayerIndex;
                 _savedVisible=new bool[doc.Layers.Count];
+                _savedDoc=doc.RuntimeSerialNumber;
                 for(int i=0;i<doc.Layers.Count;i++) _savedVisible[i]=doc.Layers[i].IsVisible;
                 // Every other layer is hidden but the chosen layer's parents, which would hide it
                 // too; the chosen layer becomes current, since the current layer cannot be hidden.
@@ -103,10 +105,11 @@ namespace RhinoTool.Commands
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            // Unlike LIso, this ignores any saved state, and it leaves the LIso flag set. The next
-            // LIso run will restore the old visibility instead of isolating.
+            // Unlike LIso, this ignores any saved state; it clears the LIso flag, so the next LIso
+            // run isolates again.
             for(int i=0;i<doc.Layers.Count;i++)
                 if(!doc.Layers[i].IsDeleted) doc.Layers[i].IsVisible=true;
+            CmdLIso._isIsolated=false;
             doc.Views.Redraw();
             RhinoApp.WriteLine("LRestore: Tất cả layer đã được hiện.");
             return Result.Success;
@@ -260,6 +263,7 @@ namespace RhinoTool.Commands
             go.EnablePreSelect(true, true);
             go.AcceptNothing(true);
             go.GetMultiple(0, 0);
+            if(go.CommandResult()==Result.Cancel) return Result.Cancel;
 
             var vp=doc.Views.ActiveView;
             if(vp==null) return Result.Failure;

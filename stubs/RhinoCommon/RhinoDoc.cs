@@ -9,6 +9,7 @@ namespace Rhino
     public class RhinoDoc
     {
         static RhinoDoc s_active;
+        static uint s_lastSerial;
         uint _nextUndo;
         uint _openUndo;
 
@@ -26,6 +27,7 @@ namespace Rhino
             Layers.Add(new Layer { Name = "Default" });
         }
 
+        public uint RuntimeSerialNumber { get; } = ++s_lastSerial;
         public ObjectTable Objects { get; }
         public LayerTable Layers { get; }
         public GroupTable Groups { get; } = new GroupTable();

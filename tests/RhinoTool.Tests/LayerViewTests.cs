@@ -26,18 +26,22 @@ public class LayerViewTests : HostTest
     }
 
     [Fact]
-    public void LIsoIsolatesAndItsSecondRunRestoresWhatLRestoreOverrode()
+    public void LIsoIsolatesAndItsSecondRunRestoresUnlessLRestoreCame()
     {
         int a = Layer("A"); int h = Layer("H");
         Doc.Layers[h].IsVisible = false;
         Doc.Objects.AddLine(Point3d.Origin, new Point3d(1, 0, 0), new ObjectAttributes { LayerIndex = a });
         Assert.Equal(Result.Success, Run("LIso", "1"));
         Assert.Equal(new[] { false, true, false }, Doc.Layers.Select(l => l.IsVisible));
-        Assert.Equal(Result.Success, Run("LRestore"));
-        Assert.True(Doc.Layers.All(l => l.IsVisible));
         Assert.Equal(Result.Success, Run("LIso"));
         Assert.Equal(new[] { true, true, false }, Doc.Layers.Select(l => l.IsVisible));
         Assert.Contains("LIso: Đã restore", Output);
+        Run("LIso", "1");
+        Assert.Equal(Result.Success, Run("LRestore"));
+        Assert.True(Doc.Layers.All(l => l.IsVisible));
+        Assert.Equal(Result.Success, Run("LIso", "1"));   // LRestore ended the isolation
+        Assert.Equal(new[] { false, true, false }, Doc.Layers.Select(l => l.IsVisible));
+        Run("LIso");
     }
 
     [Fact]
