@@ -29,7 +29,7 @@ namespace RhinoTool.Commands
             if (gp2.CommandResult() != Result.Success) return gp2.CommandResult();
 
             var gn = new GetNumber();
-            gn.SetCommandPrompt("Bulge (0.5=nửa vòng, 1.0=vòng tròn, âm=ngược chiều)");
+            gn.SetCommandPrompt("Bulge (1.0=nửa vòng, âm=ngược chiều)");
             gn.SetDefaultNumber(0.5);
             gn.Get();
             if (gn.CommandResult() != Result.Success) return gn.CommandResult();
@@ -43,7 +43,7 @@ namespace RhinoTool.Commands
             double my = (p1.Y + p2.Y) / 2;
             // Distance from the chord midpoint to the arc's third point, the sagitta: bulge times
             // half-chord; chord 10 with bulge 0.5 gives 2.5 (an arc of radius 6.25). A bulge of 0
-            // puts the three points on one line, and no arc is made.
+            // puts the three points on one line, and no arc is made: the command fails.
             double h = Math.Abs(bulge) * chord / 2;
             double dx = p2.X - p1.X, dy = p2.Y - p1.Y;
             double len = chord;
@@ -54,6 +54,7 @@ namespace RhinoTool.Commands
             var mid = new Point3d(mx + sign * h * px, my + sign * h * py, 0);
 
             var arc = new Arc(p1, mid, p2);
+            if (!arc.IsValid) { RhinoApp.WriteLine("QArc: không tạo được arc (bulge 0 hoặc hai điểm trùng nhau)."); return Result.Failure; }
             var attr = new Rhino.DocObjects.ObjectAttributes { LayerIndex = LayerHelper.Outline(doc) };
             doc.Objects.AddArc(arc, attr);
             doc.Views.Redraw();

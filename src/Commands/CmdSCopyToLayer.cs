@@ -34,12 +34,13 @@ public class CmdSCopyToLayer : Command
         goLayer.SetCommandPrompt("Nhập index layer đích");
         goLayer.SetLowerLimit(0, false);
         // The range check allows any table index, deleted layers included, because the upper limit
-        // comes from the raw count.
+        // comes from the raw count; a deleted layer is refused below.
         goLayer.SetUpperLimit(doc.Layers.Count - 1, false);
         goLayer.Get();
         if (goLayer.CommandResult() != Rhino.Commands.Result.Success) return goLayer.CommandResult();
 
         int targetLayer = goLayer.Number();
+        if (doc.Layers[targetLayer].IsDeleted) { RhinoApp.WriteLine("SCopyToLayer: layer này đã bị xóa."); return Rhino.Commands.Result.Failure; }
         // Copies receive only the chosen layer; every other attribute of the source object stays
         // at its default.
         var attrs = new ObjectAttributes { LayerIndex = targetLayer };

@@ -48,12 +48,13 @@ public class CmdSScaleToFit : Command
         double targetW = goW.CommandResult() == Rhino.Commands.Result.Success ? goW.Number() : curW;
         double targetH = goH.CommandResult() == Rhino.Commands.Result.Success ? goH.Number() : curH;
 
-        // A zero extent, such as a line lying along X, gives a ratio of 1 instead of dividing by
-        // zero.
-        double scaleX = curW > 0 ? targetW / curW : 1.0;
-        double scaleY = curH > 0 ? targetH / curH : 1.0;
+        // A zero extent, such as a line lying along X, sets no limit instead of dividing by zero;
+        // with both extents zero the scale stays 1.
+        double scaleX = curW > 0 ? targetW / curW : double.PositiveInfinity;
+        double scaleY = curH > 0 ? targetH / curH : double.PositiveInfinity;
         // Uniform scale để giữ tỷ lệ (chọn theo tỷ lệ nhỏ hơn = vừa đủ trong target box)
         double scale  = System.Math.Min(scaleX, scaleY);
+        if (double.IsInfinity(scale)) scale = 1.0;
 
         var center = bb.Center;
         var xform = Transform.Scale(center, scale);

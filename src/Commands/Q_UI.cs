@@ -392,7 +392,8 @@ namespace RhinoTool.Commands
             gp.SetCommandPrompt("Điểm gốc cầu thang (bottom-left)");
             gp.Get();
             if (gp.CommandResult() != Result.Success) return gp.CommandResult();
-            Point3d origin = gp.Point();
+            // The section is drawn at Z = 0, as its other points, dimensions and text are.
+            Point3d origin = new Point3d(gp.Point().X, gp.Point().Y, 0);
 
             var gi = new GetInteger();
             gi.SetCommandPrompt("Số bậc");

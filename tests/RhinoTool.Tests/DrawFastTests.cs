@@ -183,7 +183,7 @@ public class DrawFastTests : HostTest
     [Fact]
     public void QArcWithZeroBulgeAddsNoArc()
     {
-        Assert.Equal(Result.Success, Run("QArc", "0,0", "10,0", "0"));
+        Assert.Equal(Result.Failure, Run("QArc", "0,0", "10,0", "0"));
         Assert.Equal(0, Doc.Objects.Count);
     }
 
