@@ -20,13 +20,14 @@ public class CmdSCrvBoolean : Command
         go1.GeometryFilter = ObjectType.Curve;
         go1.Get();
         if (go1.CommandResult() != Rhino.Commands.Result.Success) return go1.CommandResult();
-        // Only one curve is taken from each pick, and each pick ignores preselection, so every
-        // curve needs its own click.
+        // Only one curve is taken from each pick; curve A stays selected after its pick, so the
+        // second pick takes no preselection and curve B needs its own click.
         var crvA = go1.Object(0).Curve();
 
         var go2 = new GetObject();
         go2.SetCommandPrompt("Chọn curve B");
         go2.GeometryFilter = ObjectType.Curve;
+        go2.EnablePreSelect(false, true);
         go2.Get();
         if (go2.CommandResult() != Rhino.Commands.Result.Success) return go2.CommandResult();
         var crvB = go2.Object(0).Curve();
