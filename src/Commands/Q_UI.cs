@@ -95,11 +95,13 @@ namespace RhinoTool.Commands
             }
             if (bbox.IsValid)
             {
-                // Width and height are measured along the projection plane's own X and Y axes.
+                // Width and height are measured along the projection plane's own X and Y axes, and
+                // the label lies in that plane, 12 below the profile.
                 double w = size.Diagonal.X;
                 double h = size.Diagonal.Y;
                 var txt = DimHelper.MakeText($"Profile: {w:F1}×{h:F1}",
-                    new Point3d(bbox.Min.X, bbox.Min.Y - 12, 0), 4, TextJustification.BottomLeft);
+                    projPlane.PointAt(size.Min.X, size.Min.Y - 12), 4, TextJustification.BottomLeft);
+                txt.Plane = new Plane(txt.Plane.Origin, projPlane.XAxis, projPlane.YAxis);
                 doc.Objects.AddText(txt, dimAttr);
             }
 
@@ -390,7 +392,8 @@ namespace RhinoTool.Commands
             gp.SetCommandPrompt("Điểm gốc cầu thang (bottom-left)");
             gp.Get();
             if (gp.CommandResult() != Result.Success) return gp.CommandResult();
-            Point3d origin = gp.Point();
+            // The section is drawn at Z = 0, as its other points, dimensions and text are.
+            Point3d origin = new Point3d(gp.Point().X, gp.Point().Y, 0);
 
             var gi = new GetInteger();
             gi.SetCommandPrompt("Số bậc");

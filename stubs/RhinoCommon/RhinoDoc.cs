@@ -9,6 +9,7 @@ namespace Rhino
     public class RhinoDoc
     {
         static RhinoDoc s_active;
+        static uint s_lastSerial;
         uint _nextUndo;
         uint _openUndo;
 
@@ -26,6 +27,7 @@ namespace Rhino
             Layers.Add(new Layer { Name = "Default" });
         }
 
+        public uint RuntimeSerialNumber { get; } = ++s_lastSerial;
         public ObjectTable Objects { get; }
         public LayerTable Layers { get; }
         public GroupTable Groups { get; } = new GroupTable();
@@ -192,6 +194,7 @@ namespace Rhino
         {
             if (layer == null || string.IsNullOrEmpty(layer.Name) || FindName(layer.Name) != null) return -1;
             layer.Index = _layers.Count;
+            layer.Table = this;
             _layers.Add(layer);
             return layer.Index;
         }
@@ -203,6 +206,8 @@ namespace Rhino
             var l = _layers.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.FullPath, layerPath, StringComparison.OrdinalIgnoreCase));
             return l?.Index ?? notFoundReturnValue;
         }
+
+        internal Layer FindId(Guid layerId) => _layers.FirstOrDefault(x => x.Id == layerId);
 
         public Layer FindName(string layerName) =>
             _layers.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, layerName, StringComparison.OrdinalIgnoreCase));

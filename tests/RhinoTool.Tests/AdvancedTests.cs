@@ -45,6 +45,9 @@ public class AdvancedTests : HostTest
         Assert.Equal(8, z.GetBoundingBox(true).Diagonal.Y, 6);
         Run("QBreakLine", "Cylindrical", "0,0", "100,0");
         Assert.Equal(3, On("OUTLINE").Length);
+        // The two waves stay ±4 apart from end to end.
+        var ends = On("OUTLINE").Skip(1).Select(o => (Curve)o.Geometry).Select(c => (Math.Round(c.PointAtStart.Y, 6), Math.Round(c.PointAtEnd.Y, 6)));
+        Assert.Equal(new[] { (-4.0, -4.0), (4.0, 4.0) }, ends);
     }
 
     [Fact]
@@ -79,6 +82,8 @@ public class AdvancedTests : HostTest
         Assert.Equal(new[] { "Profile: 100.0×50.0" }, Texts("ANNOTATION"));
         Assert.Equal(Result.Success, Run("PanelProfile", "1", "Right_WorldYZ"));   // along the plane's own axes
         Assert.Equal("Profile: 50.0×10.0", Texts("ANNOTATION")[1]);
+        var label = (TextEntity)On("ANNOTATION")[1].Geometry;   // in the YZ plane, below the profile
+        Assert.Equal((new Point3d(0, 0, -12), Vector3d.XAxis), (label.Plane.Origin, label.Plane.ZAxis));
     }
 
     [Fact]

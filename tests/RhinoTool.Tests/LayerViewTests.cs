@@ -26,24 +26,42 @@ public class LayerViewTests : HostTest
     }
 
     [Fact]
-    public void LIsoIsolatesAndItsSecondRunRestoresWhatLRestoreOverrode()
+    public void LIsoIsolatesAndItsSecondRunRestoresUnlessLRestoreCame()
     {
         int a = Layer("A"); int h = Layer("H");
         Doc.Layers[h].IsVisible = false;
         Doc.Objects.AddLine(Point3d.Origin, new Point3d(1, 0, 0), new ObjectAttributes { LayerIndex = a });
         Assert.Equal(Result.Success, Run("LIso", "1"));
         Assert.Equal(new[] { false, true, false }, Doc.Layers.Select(l => l.IsVisible));
-        Assert.Equal(Result.Success, Run("LRestore"));
-        Assert.True(Doc.Layers.All(l => l.IsVisible));
         Assert.Equal(Result.Success, Run("LIso"));
         Assert.Equal(new[] { true, true, false }, Doc.Layers.Select(l => l.IsVisible));
         Assert.Contains("LIso: Đã restore", Output);
+        Run("LIso", "1");
+        Assert.Equal(Result.Success, Run("LRestore"));
+        Assert.True(Doc.Layers.All(l => l.IsVisible));
+        Assert.Equal(Result.Success, Run("LIso", "1"));   // LRestore ended the isolation
+        Assert.Equal(new[] { false, true, false }, Doc.Layers.Select(l => l.IsVisible));
+        Run("LIso");
+    }
+
+    [Fact]
+    public void LIsoKeepsTheParentsOfANestedLayerAndMakesItCurrent()
+    {
+        int p = Layer("P"); int c = Doc.Layers.Add(new Layer { Name = "C", ParentLayerId = Doc.Layers[p].Id });
+        Doc.Objects.AddLine(Point3d.Origin, new Point3d(1, 0, 0), new ObjectAttributes { LayerIndex = c });
+        Assert.Equal(Result.Success, Run("LIso", "1"));
+        Assert.Equal(new[] { false, true, true }, Doc.Layers.Select(l => l.IsVisible));
+        Assert.Equal(c, Doc.Layers.CurrentLayerIndex);   // the Default layer, current before, can then be hidden
+        Assert.Equal(Result.Success, Run("LIso"));
+        Assert.True(Doc.Layers.All(l => l.IsVisible));
     }
 
     [Fact]
     public void LColorColoursTheStandardLayersThatExist()
     {
         int o = Layer("OUTLINE"); int x = Layer("X");
+        Assert.Equal(Result.Cancel, Run("LColor", "Escape"));
+        Assert.Equal(Color.Black, Doc.Layers[o].Color);
         Assert.Equal(Result.Success, Run("LColor", "DarkTheme"));
         Assert.Equal(Color.White, Doc.Layers[o].Color);
         Assert.Equal(Color.Black, Doc.Layers[x].Color);

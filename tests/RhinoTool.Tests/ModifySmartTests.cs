@@ -41,6 +41,16 @@ public class ModifySmartTests : HostTest
     }
 
     [Fact]
+    public void SFilletKeepsTheEndsOfAnOpenPolyline()
+    {
+        Doc.Objects.AddPolyline(new[] { P(0, 300), P(50, 300), P(50, 350) });
+        Assert.Equal(Result.Success, Run("SFillet", "1", "5"));
+        Assert.False(C(2).IsClosed);
+        Assert.Equal((P(0, 300), P(50, 350)), (C(2).PointAtStart, C(2).PointAtEnd));
+        Assert.Equal(90 + 2.5 * Math.PI, C(2).GetLength(), 6);
+    }
+
+    [Fact]
     public void SChamferCutsEveryCornerOfAClosedPolyline()
     {
         Rect(0, 0, 10, 20);
@@ -73,6 +83,17 @@ public class ModifySmartTests : HostTest
         Assert.Null(O(1));
         Assert.Equal(P(10, 0), C(3).PointAtEnd);
         Assert.Equal(2, Doc.Objects.Count);
+    }
+
+    [Fact]
+    public void STrimTrimsTheCurveNearestTheClick()
+    {
+        Doc.Objects.AddLine(P(0, 0), P(20, 0));
+        Doc.Objects.AddLine(P(0, 3), P(20, 3));
+        Doc.Objects.AddLine(P(10, -5), P(10, 5));
+        Assert.Equal(Result.Success, Run("STrim", "3", "15,2.5", ""));
+        Assert.Equal(20, C(1).GetLength(), 9);
+        Assert.Equal((P(0, 3), P(10, 3)), (C(4).PointAtStart, C(4).PointAtEnd));
     }
 
     [Fact]
