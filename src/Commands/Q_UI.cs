@@ -74,7 +74,7 @@ namespace RhinoTool.Commands
             // Project tất cả edges → flatten về projPlane
             foreach (var edge in mainEdges)
             {
-                var crv = edge.EdgeCurve;
+                var crv = edge.DuplicateCurve();
                 // Projection flattens along the plane normal, so edges parallel to that normal
                 // collapse and the outline only reflects the plane-facing shape.
                 var projected = Curve.ProjectToPlane(crv, projPlane);
@@ -90,7 +90,7 @@ namespace RhinoTool.Commands
             var size = BoundingBox.Empty; // theo trục X, Y của projPlane
             foreach (var edge in brep.Edges)
             {
-                var crv = Curve.ProjectToPlane(edge.EdgeCurve, projPlane);
+                var crv = Curve.ProjectToPlane(edge.DuplicateCurve(), projPlane);
                 if (crv != null) { bbox.Union(crv.GetBoundingBox(true)); size.Union(crv.GetBoundingBox(projPlane)); }
             }
             if (bbox.IsValid)
