@@ -30,6 +30,7 @@ public class CmdQSurface : Command
         // Every surface goes on a SURFACES layer that is created here with its own colour rather
         // than through one of the named helpers.
         var attrs = new ObjectAttributes { LayerIndex = LayerHelper.GetOrCreate(doc, "SURFACES", System.Drawing.Color.FromArgb(100,150,255)) };
+        int before = doc.Objects.Count;
 
         if (choice == oPlanar)
         {
@@ -98,9 +99,8 @@ public class CmdQSurface : Command
                 null, doc.ModelAbsoluteTolerance);
             if (brep != null) doc.Objects.AddBrep(brep, attrs);
         }
-        // Every branch reaches here with Success even when no surface was made, so the user gets
-        // no notice of a failed build.
+        // A branch that made no surface ends in Failure.
         doc.Views.Redraw();
-        return Result.Success;
+        return doc.Objects.Count > before ? Result.Success : Result.Failure;
     }
 }

@@ -57,7 +57,7 @@ public class AdvancedTests : HostTest
         Assert.Equal(Result.Success, Run("QSurface", "PlanarClosedCurve", r));
         Assert.Equal(5000, AreaMassProperties.Compute((Brep)On("SURFACES").Single().Geometry).Area, 6);
         Doc.Objects.UnselectAll();
-        Assert.Equal(Result.Success, Run("QSurface", "Loft_Sections", $"{a} {b}"));
+        Assert.Equal(Result.Failure, Run("QSurface", "Loft_Sections", $"{a} {b}"));
         Assert.Single(On("SURFACES"));
     }
 
