@@ -86,7 +86,7 @@ namespace RhinoTool.Commands
             var gDia=new GetNumber();gDia.SetCommandPrompt("Đường kính lỗ (Ø)");gDia.SetDefaultNumber(6);gDia.Get();
             double dia=gDia.CommandResult()==Result.Success?gDia.Number():6;
 
-            var gP=new GetNumber();gP.SetCommandPrompt("Pitch (khoảng cách tâm-tâm)");gP.SetDefaultNumber(15);gP.Get();
+            var gP=new GetNumber();gP.SetCommandPrompt("Pitch (khoảng cách tâm-tâm)");gP.SetDefaultNumber(15);gP.SetLowerLimit(0,true);gP.Get();
             double pitch=gP.CommandResult()==Result.Success?gP.Number():15;
 
             var gM=new GetNumber();gM.SetCommandPrompt("Khoảng cách mép tối thiểu (edge margin)");gM.SetDefaultNumber(10);gM.Get();
@@ -107,8 +107,8 @@ namespace RhinoTool.Commands
 
             // Hole centres are walked inside the bounding box shrunk by margin on every side. The
             // curve itself is not offset, so a centre can pass the Inside test yet sit closer than
-            // margin to a non-rectangular boundary edge. A pitch of zero or less never advances gx
-            // or gy and loops forever.
+            // margin to a non-rectangular boundary edge. The pitch prompt takes only a positive
+            // pitch, so gx and gy always advance.
             for(double gx=bbox.Min.X+margin;gx<=bbox.Max.X-margin;gx+=pitch)
             {
                 // Column number counted from the box edge. With margin=10 and pitch=15 the first

@@ -29,9 +29,9 @@ public class CmdPanelGrid : Command
         gp2.Get();
         if (gp2.CommandResult() != Result.Success) return gp2.CommandResult();
 
-        var gw = new GetNumber(); gw.SetCommandPrompt("Chiều rộng module panel (mm)"); gw.SetDefaultNumber(600); gw.Get();
+        var gw = new GetNumber(); gw.SetCommandPrompt("Chiều rộng module panel (mm)"); gw.SetDefaultNumber(600); gw.SetLowerLimit(0, true); gw.Get();
         if (gw.CommandResult() != Result.Success) return gw.CommandResult();
-        var gh = new GetNumber(); gh.SetCommandPrompt("Chiều cao module panel (mm)"); gh.SetDefaultNumber(600); gh.Get();
+        var gh = new GetNumber(); gh.SetCommandPrompt("Chiều cao module panel (mm)"); gh.SetDefaultNumber(600); gh.SetLowerLimit(0, true); gh.Get();
         if (gh.CommandResult() != Result.Success) return gh.CommandResult();
 
         // Normalising the two picks so either diagonal order gives the same grid.
@@ -45,8 +45,8 @@ public class CmdPanelGrid : Command
         var attrAnn = new ObjectAttributes { LayerIndex = LayerHelper.Annotation(doc) };
 
         int colIdx = 0, total = 0;
-        // Stepping by pw from x0. A zero or negative module width never reaches x1 and the loop
-        // does not end. Floating-point drift in x can add a sliver column.
+        // Stepping by pw from x0; the prompts take only a positive module width and height.
+        // Floating-point drift in x can add a sliver column.
         for (double x = x0; x < x1; x += pw, colIdx++)
         {
             int rowIdx = 0;

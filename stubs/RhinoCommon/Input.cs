@@ -137,14 +137,19 @@ namespace Rhino.Input.Custom
 
     public class GetNumber : GetNumberBase<double>
     {
+        double? _lower;
+        bool _strictLower;
+
         public GetNumber() { _number = RhinoMath.UnsetValue; }
 
         public double Number() => _number;
         public void SetDefaultNumber(double defaultNumber) => SetDefault(defaultNumber);
+        public void SetLowerLimit(double lowerLimit, bool strictlyGreaterThan) { _lower = lowerLimit; _strictLower = strictlyGreaterThan; }
 
         protected override GetResult? Parse(string answer)
         {
             if (!TryNumber(answer, out double v)) return null;
+            if (_lower.HasValue && (v < _lower || (_strictLower && v == _lower))) return null;
             _number = v;
             return GetResult.Number;
         }

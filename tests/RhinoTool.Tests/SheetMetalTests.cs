@@ -45,6 +45,8 @@ public class SheetMetalTests : HostTest
         Assert.Contains("PanelGrid: 6 panels (3 cols)", Output);
         Assert.Contains("layer=PANEL_GRID name= start=(1200,600,0) end=(1200,600,0) length=1400 closed", List);
         Assert.Contains("text=\"C03-R02\" at=(1350,800,0)", List);
+        Assert.Equal(Result.Cancel, Run("PanelGrid", "0,0", "100,100", "0", "Escape"));
+        Assert.EndsWith("Chiều rộng module panel (mm) <600>:", Output.TrimEnd());   // a zero width is asked again
     }
 
     [Fact]
@@ -161,5 +163,8 @@ public class SheetMetalTests : HostTest
         Assert.Contains("PunchPattern: cần closed curve.", Output);
         Assert.Equal(Result.Success, Run("PunchPattern", "1", "", "", "", "Grid"));
         Assert.Contains("PunchPattern: 6 lỗ Ø6.0  pitch=15.0  Grid", Output);
+        Doc.Objects.AddCurve(Rect(10, 10));   // too small for a hole inside the margin
+        Assert.Equal(Result.Success, Run("PunchPattern", "3", "", "0", "", "", "Grid"));   // a zero pitch is asked again
+        Assert.Contains("PunchPattern: 0 lỗ Ø6.0  pitch=15.0  Grid", Output);
     }
 }
