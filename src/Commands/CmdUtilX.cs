@@ -111,7 +111,7 @@ public class CmdBlockFast : Command
 
         int idx = doc.InstanceDefinitions.Add(blockName,
             $"Block tạo bởi BlockFast lúc {DateTime.Now:HH:mm}",
-            basePt, geos, attrs);
+            Point3d.Origin, geos, attrs);
 
         if (idx < 0)
         {

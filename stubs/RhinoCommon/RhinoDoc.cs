@@ -259,7 +259,8 @@ namespace Rhino
         {
             if (string.IsNullOrEmpty(name) || Find(name) != null) return -1;
             var d = new InstanceDefinition { Index = _defs.Count, Name = name, Description = description, BasePoint = basePoint };
-            d.GeometryList.AddRange(geometry);
+            // As in Rhino, the geometry is copied and moved so the base point lands on the definition's origin.
+            d.GeometryList.AddRange(geometry.Select(g => { var c = g.Duplicate(); c.Transform(Transform.Translation(Point3d.Origin - basePoint)); return c; }));
             _defs.Add(d);
             return d.Index;
         }
