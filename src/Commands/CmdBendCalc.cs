@@ -22,8 +22,7 @@ public class CmdBendCalc : Command
         gi.SetCommandPrompt($"Chọn vật liệu (1-{MaterialDatabase.Materials.Length})");
         gi.SetLowerLimit(1, false); gi.SetUpperLimit(MaterialDatabase.Materials.Length, false); gi.SetDefaultInteger(1);
         gi.Get();
-        // The option picked here is used without checking the prompt result, so cancelling still
-        // indexes with the current number, which starts at the default of 1.
+        if (gi.CommandResult() != Result.Success) return gi.CommandResult();
         var mat = MaterialDatabase.Materials[gi.Number() - 1];
 
         var gt = new GetNumber(); gt.SetCommandPrompt("Chiều dày tấm (t, mm)"); gt.SetDefaultNumber(1.5); gt.Get();
@@ -47,8 +46,8 @@ public class CmdBendCalc : Command
         // Twice the outside setback, 2·tan(θ/2)·(R+t), minus BA. With the same numbers that is
         // 2·1·3.0 − 3.134 ≈ 2.866 mm.
         double BD = 2 * Math.Tan(angleRad / 2) * (R + t) - BA;
-        // Setback here is half of BD, about 1.433 mm in the example.
-        double OSSB = BD / 2;
+        // Outside setback, tan(θ/2)·(R+t): 3.0 mm in the example.
+        double OSSB = Math.Tan(angleRad / 2) * (R + t);
 
         RhinoApp.WriteLine($"╔═══════════════════════════════════╗");
         RhinoApp.WriteLine("║ BEND CALCULATION – " + mat + "         ");

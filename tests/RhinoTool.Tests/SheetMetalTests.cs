@@ -35,7 +35,7 @@ public class SheetMetalTests : HostTest
         Assert.Contains("K = 0.450", Output);
         Assert.Contains("Bend Allowance (BA) = 3.416 mm", Output);
         Assert.Contains("Bend Deduction  (BD) = 2.584 mm", Output);
-        Assert.Contains("text=\"BA=3.42  BD=2.58  OSSB=1.29 [t=1.5,SUS304,90°]\" at=(10,20,0)", List);
+        Assert.Contains("text=\"BA=3.42  BD=2.58  OSSB=3.00 [t=1.5,SUS304,90°]\" at=(10,20,0)", List);
     }
 
     [Fact]
