@@ -115,11 +115,11 @@ namespace RhinoTool.Commands
             // Labels + values
             double colPad = 2.0;
 
-            // The label goes just above the value, raised by 0.7 × h. Its text height is 0.65 × h,
-            // so the value keeps the larger size.
+            // The label goes just above the value, raised by the value's height valH. Its text
+            // height is 0.65 × h, so the value keeps the larger size.
             void AddField(string label, string val, double cx, double cy, double h = 3.0, double valH = 4.5)
             {
-                doc.Objects.AddText(DimHelper.MakeText(label, new Point3d(cx, cy + h * 0.7, 0), h * 0.65,
+                doc.Objects.AddText(DimHelper.MakeText(label, new Point3d(cx, cy + valH, 0), h * 0.65,
                     TextJustification.Left | TextJustification.Bottom), oaTxt);
                 doc.Objects.AddText(DimHelper.MakeText(val, new Point3d(cx, cy, 0), valH,
                     TextJustification.Left | TextJustification.Bottom), oaTxt);

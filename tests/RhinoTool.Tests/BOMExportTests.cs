@@ -109,6 +109,7 @@ public class BOMExportTests : HostTest
         Assert.Equal(Result.Success, Run("TitleBlock", "A1_Landscape", "500,0", "ACME", "", "", "DWG-1", "", "", "", ""));
         Assert.Contains("1 PolylineCurve layer=TITLE_BLOCK name= start=(230,-55,0) end=(230,-55,0) length=650 closed", List);
         Assert.Contains("text=\"ACME\" at=(232,-16.5,0)", List);
+        Assert.Contains("text=\"会社名 Company\" at=(232,-13,0)", List);   // above its 3.5 high value
         Assert.Contains("text=\"1:50\" at=(380.5,-18.333,0)", List);
         Assert.Contains("TitleBlock: [DWG-1] hoàn thành.", Output);
     }
