@@ -92,15 +92,13 @@ namespace RhinoTool.Commands
                         string normalized = lbl;
                         int qty = 1;
 
-                        // Kiểm tra xem có dạng "CODE×N" (số lượng x)
-                        if (lbl.Contains("×") || lbl.Contains("x"))
+                        // Kiểm tra xem có dạng "CODE×N" (số lượng x): the last ×, x or X after the
+                        // prefix with a whole number after it; otherwise the label is the code, once.
+                        int sep = lbl.LastIndexOfAny(new[] { '×', 'x', 'X' });
+                        if (sep > prefix.Length && int.TryParse(lbl.Substring(sep + 1).Trim(), out int n))
                         {
-                            char sep = lbl.Contains("×") ? '×' : 'x';
-                            string[] parts = lbl.Split(sep);
-                            normalized = parts[0].Trim();
-                            // A failed parse leaves qty at 0, so the item shows with zero
-                            // quantity; text after a second separator is dropped.
-                            int.TryParse(parts[1].Trim(), out qty);
+                            normalized = lbl.Substring(0, sep).Trim();
+                            qty = n;
                         }
 
                         // Keys are case-sensitive, so "pnl-001" and "PNL-001" become separate rows

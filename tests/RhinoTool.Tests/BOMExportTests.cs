@@ -34,6 +34,10 @@ public class BOMExportTests : HostTest
         Run("BOMTable", "0,0"); Run("BOMTable", "0,-50");
         Assert.Equal(Result.Success, Run("AutoBOM"));
         Assert.Equal(2, Output.Split("TOTAL: 6 items").Length - 1);
+        Text("PNL-001X2"); Text("CP-Box");   // a quantity after an uppercase X; an x with no number after it
+        Assert.Equal(Result.Success, Run("AutoBOM"));
+        Assert.Contains("║ CP-Box       ║   1 ║", Output);
+        Assert.Contains("║ PNL-001      ║   4 ║", Output);
     }
 
     [Fact]
