@@ -286,6 +286,7 @@ namespace RhinoTool.Commands
                 var obj = objRef.Object();
                 // Preset values are in hundredths of a millimetre, so 25 becomes a plot weight of 0.25.
                 obj.Attributes.PlotWeight = mm100 * 0.01;
+                obj.Attributes.PlotWeightSource = ObjectPlotWeightSource.PlotWeightFromObject;
                 obj.CommitChanges();
             }
             doc.Views.Redraw();

@@ -103,6 +103,7 @@ public class AnnotationTests : HostTest
         LineAndCircle();
         Assert.Equal(Result.Success, Run("QLineWeight", "1 2", "4"));
         Assert.All(Doc.Objects, o => Assert.Equal(0.5, o.Attributes.PlotWeight, 9));
+        Assert.All(Doc.Objects, o => Assert.Equal(Rhino.DocObjects.ObjectPlotWeightSource.PlotWeightFromObject, o.Attributes.PlotWeightSource));
         Assert.Contains("QLineWeight: 2 objects → Thick 0.50mm", Output);
     }
 
