@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Text;
 using System.IO;
 using System.Drawing;
@@ -268,8 +269,12 @@ namespace RhinoTool.Commands
                 var sb = new StringBuilder();
                 sb.AppendLine("Layer,Length(mm),Length(m),Count");
                 foreach (var kv in results.OrderByDescending(x => x.Value))
-                    sb.AppendLine($"{kv.Key},{kv.Value:F1},{kv.Value / 1000:F3},{counts[kv.Key]}");
-                sb.AppendLine($"TOTAL,{grandTotal:F1},{grandTotal / 1000:F3},{counts.Values.Sum()}");
+                {
+                    // A layer name with a comma or quote is quoted, so it stays one column.
+                    string layer = kv.Key.IndexOfAny(new[] { ',', '"' }) < 0 ? kv.Key : "\"" + kv.Key.Replace("\"", "\"\"") + "\"";
+                    sb.AppendLine(CultureInfo.InvariantCulture, $"{layer},{kv.Value:F1},{kv.Value / 1000:F3},{counts[kv.Key]}");
+                }
+                sb.AppendLine(CultureInfo.InvariantCulture, $"TOTAL,{grandTotal:F1},{grandTotal / 1000:F3},{counts.Values.Sum()}");
 
                 File.WriteAllText(filePath, sb.ToString(), Encoding.UTF8);
                 RhinoApp.WriteLine($"CutLength → {Path.GetFileName(filePath)}");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using Rhino;
@@ -99,15 +100,15 @@ namespace RhinoTool.Commands
                 var csv = new StringBuilder();
                 csv.AppendLine("Item,Value,Unit");
                 csv.AppendLine($"Sheets,{totalSheets},pcs");
-                csv.AppendLine($"Sheet Area,{totalSheetArea/1e6:F4},m²");
+                csv.AppendLine(CultureInfo.InvariantCulture, $"Sheet Area,{totalSheetArea/1e6:F4},m²");
                 csv.AppendLine($"Profiles Placed,{totalProfiles},pcs");
-                csv.AppendLine($"Profile Area,{totalProfArea/1e6:F4},m²");
-                csv.AppendLine($"Waste Area,{wasteArea/1e6:F4},m²");
-                csv.AppendLine($"Utilization,{utilization:F2},%");
-                csv.AppendLine($"Waste,{wastePct:F2},%");
+                csv.AppendLine(CultureInfo.InvariantCulture, $"Profile Area,{totalProfArea/1e6:F4},m²");
+                csv.AppendLine(CultureInfo.InvariantCulture, $"Waste Area,{wasteArea/1e6:F4},m²");
+                csv.AppendLine(CultureInfo.InvariantCulture, $"Utilization,{utilization:F2},%");
+                csv.AppendLine(CultureInfo.InvariantCulture, $"Waste,{wastePct:F2},%");
                 csv.AppendLine($"Report Date,{DateTime.Now:yyyy-MM-dd HH:mm},");
-                // The area values are formatted with the current culture. Where the decimal mark
-                // is a comma, it will clash with the CSV separator.
+                // The values are written with a point as the decimal mark, so it never clashes
+                // with the CSV separator.
                 File.WriteAllText(fn, csv.ToString(), Encoding.UTF8);
                 RhinoApp.WriteLine($"NestReport → {Path.GetFileName(fn)}");
             }

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Globalization;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -11,7 +12,11 @@ public class BOMExportTests : HostTest
 {
     readonly string _dir = Directory.CreateTempSubdirectory("rt-bom").FullName;
 
+    readonly CultureInfo _culture = CultureInfo.CurrentCulture;
+
     public BOMExportTests() => Doc.Path = Path.Combine(_dir, "part.3dm");
+
+    public override void Dispose() { CultureInfo.CurrentCulture = _culture; base.Dispose(); }
 
     string List => string.Join("\n", Doc.Objects.Select(o => o.Describe()));
 
@@ -76,6 +81,7 @@ public class BOMExportTests : HostTest
     [Fact]
     public void CutLengthSumsCurvesByLayerIntoACsv()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma as the decimal mark
         Doc.Objects.AddCurve(Rect(1000, 500));
         Doc.Objects.AddLine(new Point3d(0, 0, 0), new Point3d(300, 0, 0), new ObjectAttributes { LayerIndex = Doc.Layers.Add("CUT", Color.Red) });
         Text("PNL-001");
@@ -131,6 +137,7 @@ public class BOMExportTests : HostTest
     [Fact]
     public void NestReportReadsTheNestedLayersIntoACsv()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma as the decimal mark
         Doc.Objects.AddCurve(Rect(500, 400));
         Doc.Objects.AddCurve(Rect(800, 600));
         Run("SheetNest", "6", "1 2", "", "", "0,0");
