@@ -22,25 +22,25 @@ public class CmdHangerCalc : Command
         gs.SetCommandPrompt("Chiều dài panel/cấu kiện (mm)");
         gs.SetDefaultNumber(3000);
         gs.Get();
+        if (gs.CommandResult() != Result.Success) return gs.CommandResult();
 
         var gw = new GetNumber();
         gw.SetCommandPrompt("Chiều rộng/trọng lượng phân bổ (kg/m)");
         gw.SetDefaultNumber(15);
         gw.Get();
+        if (gw.CommandResult() != Result.Success) return gw.CommandResult();
 
         var gmax = new GetNumber();
         gmax.SetCommandPrompt("Khoảng cách tối đa cho phép (mm)");
         gmax.SetDefaultNumber(900);
         gmax.Get();
+        if (gmax.CommandResult() != Result.Success) return gmax.CommandResult();
 
         var ged = new GetNumber();
         ged.SetCommandPrompt("Khoảng cách mép đầu (mm)");
         ged.SetDefaultNumber(150);
         ged.Get();
-
-        // Only the length prompt's result is checked. The other three numbers are read as they
-        // stand after their prompts.
-        if (gs.CommandResult() != Result.Success) return gs.CommandResult();
+        if (ged.CommandResult() != Result.Success) return ged.CommandResult();
 
         double length   = gs.Number();
         double kgPerM   = gw.Number();

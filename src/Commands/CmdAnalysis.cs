@@ -100,8 +100,9 @@ public class CmdRenameBlock : Command
         goReplace.SetCommandPrompt("Thay thế bằng (Replace with)");
         goReplace.AcceptNothing(true);
         goReplace.Get();
-        // Pressing Enter or cancelling the replace prompt replaces with an empty string, so the
-        // find text is removed from the names.
+        if (goReplace.CommandResult() == Result.Cancel) return Result.Cancel;
+        // Pressing Enter at the replace prompt replaces with an empty string, so the find text is
+        // removed from the names.
         string replace = goReplace.CommandResult() == Result.Success ? goReplace.StringResult() : "";
 
         string find = goFind.StringResult();

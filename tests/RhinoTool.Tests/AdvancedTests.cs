@@ -178,6 +178,8 @@ public class AdvancedTests : HostTest
         Assert.Equal(new[] { "H1", "H2", "H3", "H4", "H5", "700" }, Texts("ANNOTATION"));
         Assert.Equal(2950, On("MARKS").Last().Geometry.GetBoundingBox(true).Center.X, 6);
         Assert.Equal(Result.Cancel, Run("HangerCalc", "Escape", "", "", ""));
+        Assert.Equal(Result.Cancel, Run("HangerCalc", "3000", "", "Escape", "", "0,0"));
+        Assert.Single(On("OUTLINE"));   // nothing drawn after the cancelled spacing prompt
     }
 
     [Fact]

@@ -61,6 +61,8 @@ public class UtilityTests : HostTest
         Assert.Contains("Đổi tên 1 blocks", Output);
         Assert.Equal(Result.Success, Run("RenameBlock", "_A", ""));
         Assert.Equal("Gate_Gate", Doc.InstanceDefinitions[0].Name);
+        Assert.Equal(Result.Cancel, Run("RenameBlock", "Gate", "Escape"));
+        Assert.Equal("Gate_Gate", Doc.InstanceDefinitions[0].Name);
     }
 
     [Fact]
