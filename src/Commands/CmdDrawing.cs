@@ -311,7 +311,8 @@ namespace RhinoTool.Commands
             gr.SetCommandPrompt("Thay thế bằng (Replace with)");
             gr.AcceptNothing(true);
             gr.Get();
-            // Enter or cancel on the replacement means delete the found text.
+            if (gr.CommandResult() == Result.Cancel) return Result.Cancel;
+            // Enter on the replacement means delete the found text.
             string replaceWith = gr.CommandResult() == Result.Success ? gr.StringResult() : "";
 
             string find = gf.StringResult();

@@ -117,6 +117,8 @@ public class AnnotationTests : HostTest
         Run("QTextFind", "N.T.S.", "");
         Assert.Equal(" A ", Texts("Default")[0]);
         Assert.Contains("thay thế 1 text objects.", Output);
+        Assert.Equal(Result.Cancel, Run("QTextFind", "A", "Escape"));
+        Assert.Equal(" A ", Texts("Default")[0]);
     }
 
     [Fact]
