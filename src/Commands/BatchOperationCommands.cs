@@ -44,7 +44,7 @@ namespace RhinoTool.Commands
             // Vẽ gusset triangle tại vị trí click
             var gPt=new GetPoint();gPt.SetCommandPrompt("Vị trí đặt gusset");gPt.Get();
             if(gPt.CommandResult()!=Result.Success)return gPt.CommandResult();
-            Point3d origin=gPt.Point();
+            Point3d origin=gPt.Point();origin.Z=0;
 
             // The right angle sits at the clicked point, with legs along +X and +Y. Z is forced to
             // 0 whatever the picked point's Z was. Repeating origin as the last vertex closes the

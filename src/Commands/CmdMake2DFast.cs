@@ -57,13 +57,14 @@ namespace RhinoTool.Commands
             // gives w = 140 and h = 100. The Z extent is not used, so tall objects in the FRONT
             // and RIGHT views can spill past their cell.
             double w = totalBox.Diagonal.X + 40, h = totalBox.Diagonal.Y + 40;
-            // 4 views cách nhau 20mm
+            // 4 views cách nhau 20mm; the camera's up is Y for TOP and Z for the others, as in the
+            // standard views.
             var viewDefs = new[]
             {
-                ("TOP",    new Vector3d(0, 0, 1),  new Vector3d(1, 0, 0),  new Vector3d(0, 0, 0)),
-                ("FRONT",  new Vector3d(0, -1, 0), new Vector3d(1, 0, 0),  new Vector3d(w+20, 0, 0)),
-                ("RIGHT",  new Vector3d(1, 0, 0),  new Vector3d(0, -1, 0), new Vector3d(0, -(h+20), 0)),
-                ("ISO",    new Vector3d(1, -1, 1).IsUnitVector ? new Vector3d(1,-1,1) : new Vector3d(1,-1,1)/Math.Sqrt(3), new Vector3d(1,1,0)/Math.Sqrt(2), new Vector3d(w+20, -(h+20), 0)),
+                ("TOP",    new Vector3d(0, 0, 1),  new Vector3d(0, 1, 0),  new Vector3d(0, 0, 0)),
+                ("FRONT",  new Vector3d(0, -1, 0), new Vector3d(0, 0, 1),  new Vector3d(w+20, 0, 0)),
+                ("RIGHT",  new Vector3d(1, 0, 0),  new Vector3d(0, 0, 1),  new Vector3d(0, -(h+20), 0)),
+                ("ISO",    new Vector3d(1, -1, 1).IsUnitVector ? new Vector3d(1,-1,1) : new Vector3d(1,-1,1)/Math.Sqrt(3), new Vector3d(0, 0, 1), new Vector3d(w+20, -(h+20), 0)),
             };
 
             var oaOutline = new ObjectAttributes { LayerIndex = LayerHelper.Outline(doc) };
