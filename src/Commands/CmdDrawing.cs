@@ -286,6 +286,7 @@ namespace RhinoTool.Commands
                 var obj = objRef.Object();
                 // Preset values are in hundredths of a millimetre, so 25 becomes a plot weight of 0.25.
                 obj.Attributes.PlotWeight = mm100 * 0.01;
+                obj.Attributes.PlotWeightSource = ObjectPlotWeightSource.PlotWeightFromObject;
                 obj.CommitChanges();
             }
             doc.Views.Redraw();
@@ -310,7 +311,8 @@ namespace RhinoTool.Commands
             gr.SetCommandPrompt("Thay thế bằng (Replace with)");
             gr.AcceptNothing(true);
             gr.Get();
-            // Enter or cancel on the replacement means delete the found text.
+            if (gr.CommandResult() == Result.Cancel) return Result.Cancel;
+            // Enter on the replacement means delete the found text.
             string replaceWith = gr.CommandResult() == Result.Success ? gr.StringResult() : "";
 
             string find = gf.StringResult();

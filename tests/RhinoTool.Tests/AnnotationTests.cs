@@ -103,6 +103,7 @@ public class AnnotationTests : HostTest
         LineAndCircle();
         Assert.Equal(Result.Success, Run("QLineWeight", "1 2", "4"));
         Assert.All(Doc.Objects, o => Assert.Equal(0.5, o.Attributes.PlotWeight, 9));
+        Assert.All(Doc.Objects, o => Assert.Equal(Rhino.DocObjects.ObjectPlotWeightSource.PlotWeightFromObject, o.Attributes.PlotWeightSource));
         Assert.Contains("QLineWeight: 2 objects → Thick 0.50mm", Output);
     }
 
@@ -116,6 +117,8 @@ public class AnnotationTests : HostTest
         Run("QTextFind", "N.T.S.", "");
         Assert.Equal(" A ", Texts("Default")[0]);
         Assert.Contains("thay thế 1 text objects.", Output);
+        Assert.Equal(Result.Cancel, Run("QTextFind", "A", "Escape"));
+        Assert.Equal(" A ", Texts("Default")[0]);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Globalization;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -11,7 +12,11 @@ public class BOMExportTests : HostTest
 {
     readonly string _dir = Directory.CreateTempSubdirectory("rt-bom").FullName;
 
+    readonly CultureInfo _culture = CultureInfo.CurrentCulture;
+
     public BOMExportTests() => Doc.Path = Path.Combine(_dir, "part.3dm");
+
+    public override void Dispose() { CultureInfo.CurrentCulture = _culture; base.Dispose(); }
 
     string List => string.Join("\n", Doc.Objects.Select(o => o.Describe()));
 
@@ -34,6 +39,10 @@ public class BOMExportTests : HostTest
         Run("BOMTable", "0,0"); Run("BOMTable", "0,-50");
         Assert.Equal(Result.Success, Run("AutoBOM"));
         Assert.Equal(2, Output.Split("TOTAL: 6 items").Length - 1);
+        Text("PNL-001X2"); Text("CP-Box");   // a quantity after an uppercase X; an x with no number after it
+        Assert.Equal(Result.Success, Run("AutoBOM"));
+        Assert.Contains("║ CP-Box       ║   1 ║", Output);
+        Assert.Contains("║ PNL-001      ║   4 ║", Output);
     }
 
     [Fact]
@@ -72,6 +81,7 @@ public class BOMExportTests : HostTest
     [Fact]
     public void CutLengthSumsCurvesByLayerIntoACsv()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma as the decimal mark
         Doc.Objects.AddCurve(Rect(1000, 500));
         Doc.Objects.AddLine(new Point3d(0, 0, 0), new Point3d(300, 0, 0), new ObjectAttributes { LayerIndex = Doc.Layers.Add("CUT", Color.Red) });
         Text("PNL-001");
@@ -109,6 +119,7 @@ public class BOMExportTests : HostTest
         Assert.Equal(Result.Success, Run("TitleBlock", "A1_Landscape", "500,0", "ACME", "", "", "DWG-1", "", "", "", ""));
         Assert.Contains("1 PolylineCurve layer=TITLE_BLOCK name= start=(230,-55,0) end=(230,-55,0) length=650 closed", List);
         Assert.Contains("text=\"ACME\" at=(232,-16.5,0)", List);
+        Assert.Contains("text=\"会社名 Company\" at=(232,-13,0)", List);   // above its 3.5 high value
         Assert.Contains("text=\"1:50\" at=(380.5,-18.333,0)", List);
         Assert.Contains("TitleBlock: [DWG-1] hoàn thành.", Output);
     }
@@ -126,6 +137,7 @@ public class BOMExportTests : HostTest
     [Fact]
     public void NestReportReadsTheNestedLayersIntoACsv()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma as the decimal mark
         Doc.Objects.AddCurve(Rect(500, 400));
         Doc.Objects.AddCurve(Rect(800, 600));
         Run("SheetNest", "6", "1 2", "", "", "0,0");
