@@ -490,17 +490,18 @@ namespace RhinoTool.Commands
                 if (obj.Attributes.LayerIndex == attr.LayerIndex) continue;
                 string label = (obj.Geometry as TextEntity)?.PlainText ?? (obj.Geometry as TextDot)?.Text;
                 label = label?.Trim();
-                if (string.IsNullOrEmpty(label) ||
-                    !CmdAutoBOM.ItemPrefixes.Any(p => label.StartsWith(p, StringComparison.OrdinalIgnoreCase))) continue;
+                string prefix = string.IsNullOrEmpty(label) ? null :
+                    CmdAutoBOM.ItemPrefixes.FirstOrDefault(p => label.StartsWith(p, StringComparison.OrdinalIgnoreCase));
+                if (prefix == null) continue;
 
                 string code = label;
                 int qty = 1;
-                char sep = label.Contains('×') ? '×' : 'x';   // "CODE×N" hoặc "CODExN" như AutoBOM
-                if (label.Contains(sep))
+                // "CODE×N", "CODExN" hoặc "CODEXN" như AutoBOM: số sau dấu ×, x, X cuối cùng sau prefix
+                int sep = label.LastIndexOfAny(new[] { '×', 'x', 'X' });
+                if (sep > prefix.Length && int.TryParse(label.Substring(sep + 1).Trim(), out int n))
                 {
-                    string[] parts = label.Split(sep);
-                    code = parts[0].Trim();
-                    int.TryParse(parts[1].Trim(), out qty);
+                    code = label.Substring(0, sep).Trim();
+                    qty = n;
                 }
                 items[code] = items.TryGetValue(code, out int q) ? q + qty : qty;
             }

@@ -129,14 +129,14 @@ public class AdvancedTests : HostTest
     {
         Assert.Equal(Result.Nothing, Run("BOMTable"));
         Assert.Equal(-1, Doc.Layers.FindByFullPath("BOM", -1));
-        Add(new TextEntity { PlainText = "CP-002x2" }); Add(new TextEntity { PlainText = "PNL-001×2" }); Add(new TextEntity { PlainText = "pnl-001" });
+        Add(new TextEntity { PlainText = "CP-002x2" }); Add(new TextEntity { PlainText = "PNL-001×2" }); Add(new TextEntity { PlainText = "pnl-001" }); Add(new TextEntity { PlainText = "CP-002X3" });
         Add(new TextDot("WP-A01", Point3d.Origin)); Add(new TextEntity { PlainText = "7" });
         Assert.Equal(Result.Success, Run("BOMTable", "0,0"));
         Assert.Equal(10, On("BOM").Count(o => o.Geometry is Curve));
-        Assert.Equal(new[] { "No.", "Item", "Qty", "1", "CP-002", "2", "2", "PNL-001", "2", "3", "WP-A01", "1", "4", "pnl-001", "1" }, Texts("BOM"));
-        Assert.Contains("BOMTable: 4 items, tổng 6 cái.", Output);
+        Assert.Equal(new[] { "No.", "Item", "Qty", "1", "CP-002", "5", "2", "PNL-001", "2", "3", "WP-A01", "1", "4", "pnl-001", "1" }, Texts("BOM"));
+        Assert.Contains("BOMTable: 4 items, tổng 9 cái.", Output);
         Run("BOMTable", "0,-50");
-        Assert.Equal(2, Output.Split("tổng 6 cái").Length - 1);
+        Assert.Equal(2, Output.Split("tổng 9 cái").Length - 1);
     }
 
     [Fact]
