@@ -46,6 +46,17 @@ namespace RhinoTool.Commands
         };
 
         /// <summary>
+        /// Kiểm tra xem có dạng "CODE×N" (số lượng x): the last ×, x or X after the prefix with a
+        /// whole number after it gives the code and N; otherwise the label is the code, once.
+        /// </summary>
+        internal static (string Code, int Qty) SplitQuantity(string label, string prefix)
+        {
+            int sep = label.LastIndexOfAny(new[] { '×', 'x', 'X' });
+            return sep > prefix.Length && int.TryParse(label.Substring(sep + 1).Trim(), out int n)
+                ? (label.Substring(0, sep).Trim(), n) : (label, 1);
+        }
+
+        /// <summary>
         /// Builds a BOM from text objects and text dots whose content starts with a known prefix,
         /// sums quantities per code, writes a UTF-8 CSV next to the file and prints a summary.
         /// </summary>
@@ -89,17 +100,7 @@ namespace RhinoTool.Commands
                     // label is never added twice.
                     if (lbl.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                     {
-                        string normalized = lbl;
-                        int qty = 1;
-
-                        // Kiểm tra xem có dạng "CODE×N" (số lượng x): the last ×, x or X after the
-                        // prefix with a whole number after it; otherwise the label is the code, once.
-                        int sep = lbl.LastIndexOfAny(new[] { '×', 'x', 'X' });
-                        if (sep > prefix.Length && int.TryParse(lbl.Substring(sep + 1).Trim(), out int n))
-                        {
-                            normalized = lbl.Substring(0, sep).Trim();
-                            qty = n;
-                        }
+                        var (normalized, qty) = SplitQuantity(lbl, prefix);
 
                         // Keys are case-sensitive, so "pnl-001" and "PNL-001" become separate rows
                         // even though prefix matching ignores case.

@@ -494,15 +494,7 @@ namespace RhinoTool.Commands
                     CmdAutoBOM.ItemPrefixes.FirstOrDefault(p => label.StartsWith(p, StringComparison.OrdinalIgnoreCase));
                 if (prefix == null) continue;
 
-                string code = label;
-                int qty = 1;
-                // "CODE×N", "CODExN" hoặc "CODEXN" như AutoBOM: số sau dấu ×, x, X cuối cùng sau prefix
-                int sep = label.LastIndexOfAny(new[] { '×', 'x', 'X' });
-                if (sep > prefix.Length && int.TryParse(label.Substring(sep + 1).Trim(), out int n))
-                {
-                    code = label.Substring(0, sep).Trim();
-                    qty = n;
-                }
+                var (code, qty) = CmdAutoBOM.SplitQuantity(label, prefix);   // "CODE×N" như AutoBOM
                 items[code] = items.TryGetValue(code, out int q) ? q + qty : qty;
             }
 
