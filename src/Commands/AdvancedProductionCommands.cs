@@ -214,9 +214,9 @@ public class CmdLayerSnapshot : Command
         if (opt.CommandResult() != Result.Success) return opt.CommandResult();
         // Option() is non-null here because the command returned early unless the result was
         // Success.
-        int mode2 = opt.Option()!.Index;
+        int choice = opt.Option()!.Index;
 
-        if (mode2 == optSave)
+        if (choice == optSave)
         {
             // Each save replaces the previous snapshot entirely.
             _snapshot = new System.Collections.Generic.Dictionary<string, (bool, bool)>();
@@ -229,7 +229,7 @@ public class CmdLayerSnapshot : Command
             }
             RhinoApp.WriteLine($"LayerSnapshot: Lưu {_snapshot.Count} layers.");
         }
-        else if (mode2 == optRestore)
+        else if (choice == optRestore)
         {
             if (_snapshot == null) { RhinoApp.WriteLine("LayerSnapshot: Chưa có snapshot."); return Result.Success; }
             for (int i = 0; i < doc.Layers.Count; i++)

@@ -113,10 +113,10 @@ namespace RhinoTool.Commands
             {
                 // Column number counted from the box edge. With margin=10 and pitch=15 the first
                 // column is at 10/15, which rounds to 1, so the first column is the shifted one.
-                int rowIndex=(int)Math.Round((gx-bbox.Min.X)/pitch);
+                int colIndex=(int)Math.Round((gx-bbox.Min.X)/pitch);
                 // In stagger mode, odd columns shift up by half a pitch. With pitch 15 that is 7.5
                 // mm.
-                double yOffset=stagger&&rowIndex%2==1?pitch*0.5:0;
+                double yOffset=stagger&&colIndex%2==1?pitch*0.5:0;
                 for(double gy=bbox.Min.Y+margin+yOffset;gy<=bbox.Max.Y-margin;gy+=pitch)
                 {
                     var pt=new Point3d(gx,gy,0);
@@ -178,11 +178,11 @@ namespace RhinoTool.Commands
             var go=new GetOption();go.SetCommandPrompt("Hướng thớ:");
             // Along_X is never checked and simply keeps angle 0, as does a cancelled choice. Only
             // Along_Y sets 90.
-            go.AddOption("Along_X"); int xi=go.AddOption("Along_Y");
+            go.AddOption("Along_X"); int yi=go.AddOption("Along_Y");
             int ai=go.AddOption("Custom_angle");
             go.Get();
             double angle=0;
-            if(go.Option()?.Index==xi) angle=90;
+            if(go.Option()?.Index==yi) angle=90;
             else if(go.Option()?.Index==ai)
             {
                 var gAng=new GetNumber();gAng.SetCommandPrompt("Góc hướng thớ (độ)");gAng.SetDefaultNumber(0);gAng.Get();

@@ -74,9 +74,9 @@ namespace RhinoTool.Commands
                 {
                     // Duplicated again per cell because Transform changes the geometry in place;
                     // reusing g would add up the offsets.
-                    var gc = g.Duplicate();
-                    gc.Transform(xform);
-                    doc.Objects.Add(gc, a);
+                    var dup = g.Duplicate();
+                    dup.Transform(xform);
+                    doc.Objects.Add(dup, a);
                 }
                 var tLabel = DimHelper.MakeText($"PNL-{_panelCount:D3}", newCenter, 4, TextJustification.MiddleCenter);
                 doc.Objects.AddText(tLabel, attrs); _panelCount++;

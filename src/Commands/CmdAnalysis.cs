@@ -246,9 +246,8 @@ public class CmdMacroRun : Command
             var goKey = new GetInteger();
             goKey.SetCommandPrompt("Số macro muốn sửa (1-5)");
             goKey.SetLowerLimit(1, false);
-            // The upper limit of 5 matches the five keys in MacroStore; if keys are added or
-            // removed it must change with them, or keys[n-1] can go out of range.
-            goKey.SetUpperLimit(5, false);
+            // The upper limit is the number of keys in MacroStore, so keys[n-1] stays in range.
+            goKey.SetUpperLimit(keys.Count, false);
             goKey.Get();
             if (goKey.CommandResult() != Result.Success) return goKey.CommandResult();
 

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace RhinoTool.Commands
 {
-    // --- QWeld: ký hiệu mối hàn D.4 ---
+    // --- QWeld: ký hiệu mối hàn ---
     public class CmdQWeld : Command
     {
         public override string EnglishName => "QWeld";

@@ -99,7 +99,7 @@ namespace RhinoTool.Commands
             int qty = qtyOpt.CommandResult() == Result.Success ? qtyOpt.Number() : 1;
 
             // STEP 3: Tính toán
-            double totalMass = 0;
+            double totalAreaMm2 = 0;
             var results = new List<(string label, double areaMm2, double massKg)>();
 
             foreach (var obj in go.Objects())
@@ -131,14 +131,14 @@ namespace RhinoTool.Commands
                 double massKg = areaMm2 * thickness * density * qty;
 
                 results.Add((label, areaMm2, massKg));
-                // totalMass adds up area in mm², not mass. The TOTAL row and the text print it as
-                // area, and it becomes kg only once, below.
-                totalMass += areaMm2;
+                // The total is kept as area, which the TOTAL row and the text print; it becomes kg
+                // only once, below.
+                totalAreaMm2 += areaMm2;
             }
 
             // Applying thickness, density and qty once to the summed area gives the same result as
             // summing the per-object masses.
-            double totalMassKg = totalMass * thickness * density * qty;
+            double totalMassKg = totalAreaMm2 * thickness * density * qty;
 
             // Output
             RhinoApp.WriteLine("╔══════════════════════════════════════════════╗");
@@ -154,7 +154,7 @@ namespace RhinoTool.Commands
             }
 
             RhinoApp.WriteLine("╠═══════════════════════════╬═════════╬════════╣");
-            RhinoApp.WriteLine($"║  TOTAL                    ║{totalMass,9:F0}║{totalMassKg,8:F3}║");
+            RhinoApp.WriteLine($"║  TOTAL                    ║{totalAreaMm2,9:F0}║{totalMassKg,8:F3}║");
             RhinoApp.WriteLine($"║  = {totalMassKg * 1000:F1} g                                ║");
             RhinoApp.WriteLine("╚══════════════════════════════════════════════╝");
 
@@ -175,7 +175,7 @@ namespace RhinoTool.Commands
                 if (gp.CommandResult() == Result.Success)
                 {
                     string txt = $"{material} t={thickness:F1}mm ×{qty}\n" +
-                                 $"Area = {totalMass:F0} mm²\n" +
+                                 $"Area = {totalAreaMm2:F0} mm²\n" +
                                  $"Weight = {totalMassKg:F3} kg";
 
                     // The annotation states the total across all selected objects, already

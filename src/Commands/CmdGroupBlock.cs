@@ -19,7 +19,7 @@ public class CmdGroupFast : Command
     {
         var go = new GetOption();
         go.SetCommandPrompt("Group hoặc Ungroup?");
-        int gi = go.AddOption("Group");
+        int iGroup = go.AddOption("Group");
         go.AddOption("Ungroup");
         go.Get();
         if (go.CommandResult() != Result.Success) return go.CommandResult();
@@ -32,7 +32,7 @@ public class CmdGroupFast : Command
 
         // Comparing the chosen option's index to the Group option's index tells the two branches
         // apart.
-        if (go.Option().Index == gi)
+        if (go.Option().Index == iGroup)
         {
             // Get group name
             var goName = new GetString();

@@ -64,7 +64,7 @@ namespace RhinoTool.Commands
                 ("TOP",    new Vector3d(0, 0, 1),  new Vector3d(0, 1, 0),  new Vector3d(0, 0, 0)),
                 ("FRONT",  new Vector3d(0, -1, 0), new Vector3d(0, 0, 1),  new Vector3d(w+20, 0, 0)),
                 ("RIGHT",  new Vector3d(1, 0, 0),  new Vector3d(0, 0, 1),  new Vector3d(0, -(h+20), 0)),
-                ("ISO",    new Vector3d(1, -1, 1).IsUnitVector ? new Vector3d(1,-1,1) : new Vector3d(1,-1,1)/Math.Sqrt(3), new Vector3d(0, 0, 1), new Vector3d(w+20, -(h+20), 0)),
+                ("ISO",    new Vector3d(1, -1, 1) / Math.Sqrt(3), new Vector3d(0, 0, 1), new Vector3d(w+20, -(h+20), 0)),
             };
 
             var oaOutline = new ObjectAttributes { LayerIndex = LayerHelper.Outline(doc) };

@@ -46,9 +46,8 @@ namespace RhinoTool.Commands
             // puts the three points on one line, and no arc is made: the command fails.
             double h = Math.Abs(bulge) * chord / 2;
             double dx = p2.X - p1.X, dy = p2.Y - p1.Y;
-            double len = chord;
             // Unit normal to the chord in XY; coincident end points make the length zero.
-            double px = -dy / len, py = dx / len;
+            double px = -dy / chord, py = dx / chord;
             double sign = bulge > 0 ? 1 : -1;
             // The third point drops Z to 0, and its side follows the sign of the bulge.
             var mid = new Point3d(mx + sign * h * px, my + sign * h * py, 0);

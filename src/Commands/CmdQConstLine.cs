@@ -30,8 +30,8 @@ namespace RhinoTool.Commands
                 gp.SetCommandPrompt($"Điểm qua đường construction #{count + 1} (Enter kết thúc)");
                 gp.AcceptNothing(true);
                 gp.AddOption("Horizontal");
-                int overtical = gp.AddOption("Vertical");
-                int oangle = gp.AddOption("Angle");
+                int oVertical = gp.AddOption("Vertical");
+                int oAngle = gp.AddOption("Angle");
 
                 // Rotation resets each pass, so Vertical or Angle apply only to the line being
                 // placed; an option picked gives no point, and the point is asked for again.
@@ -39,8 +39,8 @@ namespace RhinoTool.Commands
                 while (gp.Get() == GetResult.Option)
                 {
                     rotation = 0;
-                    if (gp.Option().Index == overtical)  rotation = 90;
-                    else if (gp.Option().Index == oangle)
+                    if (gp.Option().Index == oVertical)  rotation = 90;
+                    else if (gp.Option().Index == oAngle)
                     {
                         var gn = new GetNumber();
                         gn.SetCommandPrompt("Góc (độ)");

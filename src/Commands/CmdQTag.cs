@@ -24,11 +24,10 @@ namespace RhinoTool.Commands
             var goStart = new GetOption();
             goStart.SetCommandPrompt("Bắt đầu đánh số balloon:");
             goStart.AddOption("Continue");
-            int optContinue = goStart.AddOption("ResetFrom1");
+            int optReset = goStart.AddOption("ResetFrom1");
             goStart.Get();
-            // optContinue holds the ResetFrom1 index, so choosing it restarts at 1. Continue or no
-            // choice keeps the count.
-            if (goStart.Option()?.Index == optContinue) _tagCounter = 1;
+            // ResetFrom1 restarts at 1. Continue or no choice keeps the count.
+            if (goStart.Option()?.Index == optReset) _tagCounter = 1;
 
             while (true)
             {

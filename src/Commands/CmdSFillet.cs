@@ -27,7 +27,7 @@ namespace RhinoTool.Commands
             if (go.CommandResult() != Result.Success) return go.CommandResult();
 
             var crv = go.Object(0).Curve();
-            if ((crv.TryGetPolyline(out Polyline polyline) ? polyline : null) == null)
+            if (!crv.TryGetPolyline(out Polyline polyline))
             {
                 RhinoApp.WriteLine("SFillet: cần polyline.");
                 return Result.Failure;
@@ -87,10 +87,10 @@ namespace RhinoTool.Commands
 
             // Joining uses model tolerance, so pieces whose ends do not meet within it stay as
             // separate curves.
-            var jointed = Curve.JoinCurves(newCurves, doc.ModelAbsoluteTolerance);
+            var joined = Curve.JoinCurves(newCurves, doc.ModelAbsoluteTolerance);
             var attr = new ObjectAttributes { LayerIndex = go.Object(0).Object().Attributes.LayerIndex };
-            if (jointed != null)
-                foreach (var jc in jointed) doc.Objects.AddCurve(jc, attr);
+            if (joined != null)
+                foreach (var jc in joined) doc.Objects.AddCurve(jc, attr);
             doc.Objects.Delete(go.Object(0).Object(), quiet: true);
             doc.Views.Redraw();
             RhinoApp.WriteLine($"SFillet: R={r:F2}mm");

@@ -87,7 +87,7 @@ namespace RhinoTool.Commands
 
             // Viền ngoài
             var bgRect = new Rectangle3d(Plane.WorldXY, new Point3d(left, bot, 0), br);
-            doc.Objects.AddCurve((Curve)bgRect.ToPolyline().ToPolylineCurve(), oa);
+            doc.Objects.AddCurve(bgRect.ToPolyline().ToPolylineCurve(), oa);
 
             // Cột bên phải (内容)
             double colSplit = left + kW * 0.55;
@@ -139,12 +139,12 @@ namespace RhinoTool.Commands
             AddField("確認者 Checked", inputs[6], xR1, bot + kH * 1 / 6.0, h: 2.5, valH: 3.5);
             AddField("承認者 Approved", inputs[7], xR1, bot, h: 2.5, valH: 3.5);
 
-            double x4 = metaColX + colPad;
+            double xMeta = metaColX + colPad;
             // These three fields have empty label and value. They only fill the sub-column to the
             // right of metaColX.
-            AddField("", "", x4, bot + kH * 2 / 6.0, h: 2.5, valH: 3.5);
-            AddField("", "", x4, bot + kH * 1 / 6.0, h: 2.5, valH: 3.5);
-            AddField("", "", x4, bot, h: 2.5, valH: 3.5);
+            AddField("", "", xMeta, bot + kH * 2 / 6.0, h: 2.5, valH: 3.5);
+            AddField("", "", xMeta, bot + kH * 1 / 6.0, h: 2.5, valH: 3.5);
+            AddField("", "", xMeta, bot, h: 2.5, valH: 3.5);
 
             doc.Views.Redraw();
             RhinoApp.WriteLine($"TitleBlock: [{inputs[3]}] hoàn thành.");

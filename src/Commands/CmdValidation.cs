@@ -69,8 +69,8 @@ public class CmdClashCheck : Command
                             // The sphere radius and text height are fixed in model units and do
                             // not follow document scale.
                             doc.Objects.AddSphere(new Sphere(pt, 5.0), clashAttr);
-                            var clsTT = DimHelper.MakeText($"CLASH #{clashCount}", pt, 3.5, TextJustification.Bottom | TextJustification.Left);
-                            doc.Objects.AddText(clsTT, clashAttr);
+                            var clashTxt = DimHelper.MakeText($"CLASH #{clashCount}", pt, 3.5, TextJustification.Bottom | TextJustification.Left);
+                            doc.Objects.AddText(clashTxt, clashAttr);
                         }
                     if (crvs != null)
                         foreach (var c in crvs)
@@ -161,8 +161,8 @@ public class CmdToleranceCheck : Command
                 {
                     errors++;
                     doc.Objects.AddLine(new Line(p1, p2), errAttr);
-                    var gaptt = DimHelper.MakeText($"GAP {gap:F3}", (p1 + p2) / 2, 2.5, TextJustification.Bottom | TextJustification.Left);
-                    doc.Objects.AddText(gaptt, errAttr);
+                    var gapTxt = DimHelper.MakeText($"GAP {gap:F3}", (p1 + p2) / 2, 2.5, TextJustification.Bottom | TextJustification.Left);
+                    doc.Objects.AddText(gapTxt, errAttr);
                 }
             }
         }

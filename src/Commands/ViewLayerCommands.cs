@@ -154,10 +154,9 @@ namespace RhinoTool.Commands
             int cnt=0;
             foreach(var (name,ncol) in JpTheme)
             {
-                var fullName=name;
                 // A lookup failure returns a negative value, so missing layers are skipped and not
                 // counted.
-                var li=doc.Layers.FindByFullPath(fullName,RhinoMath.UnsetIntIndex);
+                var li=doc.Layers.FindByFullPath(name,RhinoMath.UnsetIntIndex);
                 if(li>=0) { doc.Layers[li].Color=ncol; cnt++; }
             }
             doc.Views.Redraw();
