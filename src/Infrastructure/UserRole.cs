@@ -1,5 +1,3 @@
-#pragma warning disable CS8618, CS0067, CS8601
-
 namespace RhinoTool.Infrastructure
 {
     /// <summary>

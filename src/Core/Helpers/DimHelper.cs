@@ -9,13 +9,12 @@ namespace RhinoTool.Core.Helpers
         // --- Linear Dimension 생성 ---
         public static LinearDimension MakeLinearDim(Point3d p1, Point3d p2, Point3d offsetPt, RhinoDoc doc)
         {
-            var dim = LinearDimension.Create(
+            return LinearDimension.Create(
                 AnnotationType.Aligned,
                 doc.DimStyles.Current,
                 Plane.WorldXY,
                 Vector3d.XAxis,
                 p1, p2, offsetPt, 0);
-            return dim;
         }
 
         // --- Text 생성 ---

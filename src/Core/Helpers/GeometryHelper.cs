@@ -42,9 +42,6 @@ namespace RhinoTool.Core.Helpers
             var leftCenter  = new Point3d(center.X - halfD, center.Y, center.Z);
             var rightCenter = new Point3d(center.X + halfD, center.Y, center.Z);
 
-            var leftArc  = new Arc(new Circle(leftCenter, r), Math.PI);
-            var rightArc = new Arc(new Circle(rightCenter, r), Math.PI);
-
             // 상하 직선
             var topLine    = new Line(
                 new Point3d(leftCenter.X,  center.Y + r, center.Z),
@@ -83,8 +80,7 @@ namespace RhinoTool.Core.Helpers
             for (double y = y1; y > y0; y -= step) pts.Add(new Point3d(x0, y, 0));
             pts.Add(pts[0]);
 
-            var polyline = Curve.CreateInterpolatedCurve(pts, 3);
-            return polyline;
+            return Curve.CreateInterpolatedCurve(pts, 3);
         }
 
         // --- 정다각형 Polyline 생성 ---
