@@ -470,16 +470,16 @@ namespace RhinoTool.UI.Licensing
                 return;
             }
 
-            var idx = 0;
+            var count = 0;
             foreach (var item in usage.EnumerateArray())
             {
                 // Non-object array items are skipped and not counted, so UsedSeats equals the
                 // number of entries appended.
                 if (item.ValueKind != JsonValueKind.Object) continue;
                 AppendSession(item, entries, productName, productIdHint, entityId, label);
-                idx++;
+                count++;
             }
-            summary.UsedSeats = idx;
+            summary.UsedSeats = count;
         }
 
         private static void AppendSession(JsonElement s, List<LicenseEntry> entries, string productName, string productIdHint, string entityId, string label)

@@ -95,7 +95,7 @@ namespace RhinoTool.UI.ViewModels
         public bool CanLoad => !string.IsNullOrWhiteSpace(FolderPath);
 
         // ── Role and Admin Properties ───────────────────────────────
-        public string CurrentUser_TXT => RoleService.CurrentUser;
+        public string CurrentUser => RoleService.CurrentUser;
         public bool IsLeader => RoleService.IsLeader;
         public bool IsSuperAdmin =>
             RoleService.CurrentUser.Equals("USR01", StringComparison.OrdinalIgnoreCase) ||
@@ -292,7 +292,7 @@ namespace RhinoTool.UI.ViewModels
             try
             {
                 RoleService.Refresh();
-                OnPropertyChanged(nameof(CurrentUser_TXT));
+                OnPropertyChanged(nameof(CurrentUser));
                 OnPropertyChanged(nameof(IsLeader));
                 OnPropertyChanged(nameof(IsSuperAdmin));
 
