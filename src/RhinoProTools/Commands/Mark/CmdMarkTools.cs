@@ -215,8 +215,8 @@ public class CmdMSection : Command
             // The arrow stroke points inward along the line at each end: +dir at p1 and -dir at
             // p2, arrowSz long.
             doc.Objects.AddLine(new Line(tip + perp * arrowSz, tip + perp * arrowSz + dir * (tip==p1?1:-1) * arrowSz), attr);
-            var mid2 = tip + perp * (arrowSz + 3);
-            var txt  = DimHelper.MakeText(secLetter, mid2, 5.0,
+            var labelPt = tip + perp * (arrowSz + 3);
+            var txt  = DimHelper.MakeText(secLetter, labelPt, 5.0,
                 TextJustification.Center | TextJustification.Middle);
             doc.Objects.AddText(txt, attr);
         }

@@ -43,8 +43,8 @@ public class CmdDraftAngle : Command
         if (brep == null)
         {
             // A single surface has no brep reference, so it is wrapped into a one-face brep.
-            var face = gc.Object(0).Surface();
-            brep = face?.ToBrep();
+            var surf = gc.Object(0).Surface();
+            brep = surf?.ToBrep();
         }
         if (brep == null) return Result.Failure;
 

@@ -67,15 +67,15 @@ public class CmdExtrudePanel : Command
             dir = -Vector3d.ZAxis;
         else if (go.Option()?.Index == optCustom)
         {
-            var pt1 = new GetPoint();
-            pt1.SetCommandPrompt("Điểm gốc hướng");
-            pt1.Get();
-            var pt2 = new GetPoint();
-            pt2.SetCommandPrompt("Điểm đầu hướng");
-            pt2.DrawLineFromPoint(pt1.Point(), true);
-            pt2.Get();
-            if (pt1.CommandResult() == Result.Success && pt2.CommandResult() == Result.Success)
-            { dir = pt2.Point() - pt1.Point(); dir.Unitize(); }
+            var gp1 = new GetPoint();
+            gp1.SetCommandPrompt("Điểm gốc hướng");
+            gp1.Get();
+            var gp2 = new GetPoint();
+            gp2.SetCommandPrompt("Điểm đầu hướng");
+            gp2.DrawLineFromPoint(gp1.Point(), true);
+            gp2.Get();
+            if (gp1.CommandResult() == Result.Success && gp2.CommandResult() == Result.Success)
+            { dir = gp2.Point() - gp1.Point(); dir.Unitize(); }
         }
 
         var attr = new ObjectAttributes { LayerIndex = LayerHelper.Outline(doc) };
